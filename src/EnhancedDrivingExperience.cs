@@ -18,7 +18,7 @@ namespace EnhancedDrivingExperience
         UIMenu mainMenu;
         UIMenuItem AddVehicleInAutomaticeGearboxList;
         UIMenuItem RemoveVehicleInAutomaticeGearboxList;
-        private ScriptSettings config = ScriptSettings.Load("scripts\\EDE\\EDE.ini");
+        private ScriptSettings config = ScriptSettings.Load("Scripts\\EDE\\EDE.ini");
         bool highPos = true, seatbelt = false, handbrakeKeyPressed = false, indicatorLeft, indicatorRight, indicatorSignal = false, handOnGearbox = false, handOnHandbrake = false, windowStat, handbrake, handIdle, hazardLights, collision = false, getHashBool = false, sleeping = false, engineStat, PedWitness = false, VehicleWitness = false;
         int i = 0, s = 0, collisionTimer = 1, prevGear = 0, neautralStat = 0;
         Ped Witness = null;
@@ -514,9 +514,9 @@ namespace EnhancedDrivingExperience
                     while (!Function.Call<bool>(Hash.HAS_ANIM_DICT_LOADED, "veh@driveby@first_person@passenger_right_handed@throw")) Wait(10);
                     Game.Player.Character.Task.ClearAll();
                     Function.Call(Hash.TASK_PLAY_ANIM, Game.Player.Character, "veh@driveby@first_person@passenger_right_handed@throw", "outro_90l", 1.5f, -4.10f, -1, 48, 0, 0, 0, 0);
-                    if (System.IO.File.Exists(@".\Scripts\EDE\seatbeltBUK.wav"))
+                    if (System.IO.File.Exists(@".\Scripts\EDE\seatbeltBuk.wav"))
                     {
-                        WavereaderDown = new WaveFileReader(@".\Scripts\EDE\seatbeltBUK.wav");
+                        WavereaderDown = new WaveFileReader(@".\Scripts\EDE\seatbeltBuk.wav");
                         wavechanDown = new WaveChannel32(WavereaderDown);
                         volumeDown = config.GetValue<float>("Settings", "Global Volume Down", (float)30.0);
                         DSODown = new DirectSoundOut();
@@ -554,9 +554,9 @@ namespace EnhancedDrivingExperience
                     while (!Function.Call<bool>(Hash.HAS_ANIM_DICT_LOADED, "veh@driveby@first_person@passenger_right_handed@throw")) Wait(10);
                     Game.Player.Character.Task.ClearAll();
                     Function.Call(Hash.TASK_PLAY_ANIM, Game.Player.Character, "veh@driveby@first_person@passenger_right_handed@throw", "outro_90l", 1.5f, -4.10f, -1, 48, 0, 0, 0, 0);
-                    if (System.IO.File.Exists(@".\Scripts\EDE\seatbeltBUK.wav"))
+                    if (System.IO.File.Exists(@".\Scripts\EDE\seatbeltBuk.wav"))
                     {
-                        WavereaderDown = new WaveFileReader(@".\Scripts\EDE\seatbeltBUK.wav");
+                        WavereaderDown = new WaveFileReader(@".\Scripts\EDE\seatbeltBuk.wav");
                         wavechanDown = new WaveChannel32(WavereaderDown);
                         volumeDown = config.GetValue<float>("Settings", "Global Volume Down", (float)30.0);
                         DSODown = new DirectSoundOut();
@@ -596,9 +596,9 @@ namespace EnhancedDrivingExperience
                     Function.Call(Hash.TASK_PLAY_ANIM, Game.Player.Character, "veh@driveby@first_person@passenger_right_handed@throw", "outro_90l", 1.5f, -4.10f, -1, 48, 0, 0, 0, 0);
                     Wait(300);
                     Game.Player.Character.Task.ClearAll();
-                    if (System.IO.File.Exists(@".\Scripts\EDE\seatbeltBUK.wav"))
+                    if (System.IO.File.Exists(@".\Scripts\EDE\seatbeltBuk.wav"))
                     {
-                        WavereaderDown = new WaveFileReader(@".\Scripts\EDE\seatbeltBUK.wav");
+                        WavereaderDown = new WaveFileReader(@".\Scripts\EDE\seatbeltBuk.wav");
                         wavechanDown = new WaveChannel32(WavereaderDown);
                         volumeDown = config.GetValue<float>("Settings", "Global Volume Down", (float)30.0);
                         DSODown = new DirectSoundOut();
@@ -1263,11 +1263,11 @@ namespace EnhancedDrivingExperience
                 if (s == chimeRate)
                 {
                     s = 0;
-                    if (System.IO.File.Exists(@".\scripts\ede\chime.wav"))
+                    if (System.IO.File.Exists(@".\Scripts\EDE\chime.wav"))
                     {
                         if (Game.Player.Character.CurrentVehicle.EngineRunning && !Game.Player.Character.CurrentVehicle.IsStopped)
                         {
-                            WavereaderDown = new WaveFileReader(@".\scripts\ede\chime.wav");
+                            WavereaderDown = new WaveFileReader(@".\Scripts\EDE\chime.wav");
                             wavechanDown = new WaveChannel32(WavereaderDown);
                             volumeDown = config.GetValue<float>("settings", "global volume down", (float)30.0);
                             DSODown = new DirectSoundOut();
