@@ -9,7 +9,14 @@ namespace GTA
 {
     public static class Game
     {
-        public static Player Player { get; internal set; } = new Player();
+        static Player player;
+
+        public static Player Player
+        {
+            get { return player ?? (player = new Player()); }
+            internal set { player = value; }
+        }
+
         public static bool MissionFlag { get; set; }
         public static bool IsScreenFadedOut { get { return false; } }
 

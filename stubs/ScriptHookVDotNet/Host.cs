@@ -29,7 +29,7 @@ namespace GTA
             Answers.Clear();
             Record.Clear();
             Entity.LastHandle = 0;
-            Game.Player = new Player();
+            Game.Player = null;
             Game.MissionFlag = false;
         }
 
