@@ -231,7 +231,10 @@ namespace EnhancedDrivingExperience.Tests
             Drive().Speed = 15;
             Host.Answer(Hash.HAS_ENTITY_COLLIDED_WITH_ANYTHING, true);
             Host.Answer(Hash.HAS_ENTITY_BEEN_DAMAGED_BY_ANY_VEHICLE, true);
-            Assert.DoesNotContain("APPLY_DAMAGE_TO_PED 1, 1, false", FramesUntil(99));
+            for (int frame = 1; frame < 100; frame++)
+            {
+                Assert.DoesNotContain("APPLY_DAMAGE_TO_PED 1, 1, false", Frame());
+            }
             List<string> record = FramesUntil(100);
             Assert.Contains("_PLAY_AMBIENT_SPEECH_WITH_VOICE 1, \"CRASH_GENERIC_INTERRUPT\", \"MICHAEL_ANGRY\", \"SPEECH_PARAMS_FORCE\", 0", record);
             Assert.Contains("SHAKE_GAMEPLAY_CAM \"SMALL_EXPLOSION_SHAKE\", 0.2", record);
