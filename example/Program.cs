@@ -29,32 +29,13 @@ namespace Example
                 List<Keys> keys = new List<Keys>();
                 foreach (string word in line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries))
                 {
-                    string[] pair = word.Split(new[] { '=' }, 2);
-                    Control control;
-                    Hash native;
-                    if (word.StartsWith("key:"))
+                    try
                     {
-                        keys.Add((Keys)Enum.Parse(typeof(Keys), word.Substring(4), true));
+                        Read(word, held, keys);
                     }
-                    else if (pair.Length == 1 && Enum.TryParse(word, out control))
+                    catch (Exception e)
                     {
-                        held.Add(control);
-                    }
-                    else if (pair.Length == 1)
-                    {
-                        Console.Error.WriteLine("not a control: " + word);
-                    }
-                    else if (pair[0] == "vehicle")
-                    {
-                        Host.Seat(pair[1]);
-                    }
-                    else if (Enum.TryParse(pair[0], out native))
-                    {
-                        Host.Answer(native, pair[1]);
-                    }
-                    else
-                    {
-                        Set(pair[0], pair[1]);
+                        Console.Error.WriteLine(word + ": " + e.Message);
                     }
                 }
                 Host.Hold(held.ToArray());
@@ -72,6 +53,37 @@ namespace Example
                     }
                 }
                 previous = new HashSet<string>(Host.Record);
+            }
+        }
+
+        static void Read(string word, List<Control> held, List<Keys> keys)
+        {
+            string[] pair = word.Split(new[] { '=' }, 2);
+            Control control;
+            Hash native;
+            if (word.StartsWith("key:"))
+            {
+                keys.Add((Keys)Enum.Parse(typeof(Keys), word.Substring(4), true));
+            }
+            else if (pair.Length == 1 && Enum.TryParse(word, out control))
+            {
+                held.Add(control);
+            }
+            else if (pair.Length == 1)
+            {
+                Console.Error.WriteLine("not a control: " + word);
+            }
+            else if (pair[0] == "vehicle")
+            {
+                Host.Seat(pair[1]);
+            }
+            else if (Enum.TryParse(pair[0], out native))
+            {
+                Host.Answer(native, pair[1]);
+            }
+            else
+            {
+                Set(pair[0], pair[1]);
             }
         }
 
