@@ -125,13 +125,13 @@ namespace EnhancedDrivingExperience
             if (System.IO.File.Exists(@".\Scripts\EDE\seatbelt.wav"))
             {
                 WavereaderDown = new WaveFileReader(@".\Scripts\EDE\seatbelt.wav");
-                wavechanDown = new WaveChannel32(WavereaderDown);
+                wavechanDown = new WaveChannel32(WavereaderDown) { PadWithZeroes = false };
                 volumeDown = config.GetValue<float>("Settings", "Global Volume Down", (float)30.0);
                 DSODown = new DirectSoundOut();
                 DSODown.Init(wavechanDown);
                 wavechanDown.Volume = volumeDown / 50;
                 DSODown.Play();
-                DSODown.Dispose();
+                DSODown.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
             }
             else { UI.ShowSubtitle("seatbelt.wav is not found!"); }
             Wait(650);
@@ -143,13 +143,13 @@ namespace EnhancedDrivingExperience
             if (System.IO.File.Exists(@".\Scripts\EDE\seatbeltBuk.wav"))
             {
                 WavereaderDown = new WaveFileReader(@".\Scripts\EDE\seatbeltBuk.wav");
-                wavechanDown = new WaveChannel32(WavereaderDown);
+                wavechanDown = new WaveChannel32(WavereaderDown) { PadWithZeroes = false };
                 volumeDown = config.GetValue<float>("Settings", "Global Volume Down", (float)30.0);
                 DSODown = new DirectSoundOut();
                 DSODown.Init(wavechanDown);
                 wavechanDown.Volume = volumeDown / 70;
                 DSODown.Play();
-                DSODown.Dispose();
+                DSODown.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
             }
             else { UI.ShowSubtitle("seatbeltBuk.wav is not found!"); }
 
@@ -167,14 +167,14 @@ namespace EnhancedDrivingExperience
             if (System.IO.File.Exists(@".\Scripts\EDE\seatbeltBuk.wav"))
             {
                 WavereaderDown = new WaveFileReader(@".\Scripts\EDE\seatbeltBuk.wav");
-                wavechanDown = new WaveChannel32(WavereaderDown);
+                wavechanDown = new WaveChannel32(WavereaderDown) { PadWithZeroes = false };
                 volumeDown = config.GetValue<float>("Settings", "Global Volume Down", (float)30.0);
                 DSODown = new DirectSoundOut();
                 DSODown.Init(wavechanDown);
                 wavechanDown.Volume = volumeDown / 70;
                 DSODown.Play();
 
-                DSODown.Dispose();
+                DSODown.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
             }
             else { UI.ShowSubtitle("seatbeltBuk.wav is not found!"); }
             Wait(700);
@@ -185,14 +185,14 @@ namespace EnhancedDrivingExperience
             if (System.IO.File.Exists(@".\Scripts\EDE\seatbelt.wav"))
             {
                 WavereaderDown = new WaveFileReader(@".\Scripts\EDE\seatbelt.wav");
-                wavechanDown = new WaveChannel32(WavereaderDown);
+                wavechanDown = new WaveChannel32(WavereaderDown) { PadWithZeroes = false };
                 volumeDown = config.GetValue<float>("Settings", "Global Volume Down", (float)30.0);
                 DSODown = new DirectSoundOut();
                 DSODown.Init(wavechanDown);
                 wavechanDown.Volume = volumeDown / 50;
                 DSODown.Play();
 
-                DSODown.Dispose();
+                DSODown.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
             }
             else { UI.ShowSubtitle("seatbelt.wav is not found!"); }
 
@@ -207,13 +207,13 @@ namespace EnhancedDrivingExperience
             if (System.IO.File.Exists(@".\Scripts\EDE\window.wav"))
             {
                 WavereaderDown = new WaveFileReader(@".\Scripts\EDE\window.wav");
-                wavechanDown = new WaveChannel32(WavereaderDown);
+                wavechanDown = new WaveChannel32(WavereaderDown) { PadWithZeroes = false };
                 volumeDown = config.GetValue<float>("Settings", "Global Volume Down", (float)30.0);
                 DSODown = new DirectSoundOut();
                 DSODown.Init(wavechanDown);
                 wavechanDown.Volume = volumeDown / 100;
                 DSODown.Play();
-                DSODown.Dispose();
+                DSODown.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
             }
             else { UI.ShowSubtitle("window.wav is not found!"); }
         }
@@ -268,13 +268,13 @@ namespace EnhancedDrivingExperience
                 if (System.IO.File.Exists(@".\Scripts\EDE\gear.wav"))
                 {
                     WavereaderDown = new WaveFileReader(@".\Scripts\EDE\gear.wav");
-                    wavechanDown = new WaveChannel32(WavereaderDown);
+                    wavechanDown = new WaveChannel32(WavereaderDown) { PadWithZeroes = false };
                     volumeDown = config.GetValue<float>("Settings", "Global Volume Down", (float)30.0);
                     DSODown = new DirectSoundOut();
                     DSODown.Init(wavechanDown);
                     wavechanDown.Volume = volumeDown / 100;
                     DSODown.Play();
-                    DSODown.Dispose();
+                    DSODown.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
                 }
                 else { UI.ShowSubtitle("gear.wav is not found!"); }
                 Wait(100);
@@ -293,13 +293,13 @@ namespace EnhancedDrivingExperience
                 if (System.IO.File.Exists(@".\Scripts\EDE\gear.wav"))
                 {
                     WavereaderDown = new WaveFileReader(@".\Scripts\EDE\gear.wav");
-                    wavechanDown = new WaveChannel32(WavereaderDown);
+                    wavechanDown = new WaveChannel32(WavereaderDown) { PadWithZeroes = false };
                     volumeDown = config.GetValue<float>("Settings", "Global Volume Down", (float)30.0);
                     DSODown = new DirectSoundOut();
                     DSODown.Init(wavechanDown);
                     wavechanDown.Volume = volumeDown / 100;
                     DSODown.Play();
-                    DSODown.Dispose();
+                    DSODown.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
                 }
                 else { UI.ShowSubtitle("gear.wav is not found!"); }
                 Wait(100);
@@ -315,13 +315,13 @@ namespace EnhancedDrivingExperience
                 if (System.IO.File.Exists(@".\Scripts\EDE\bikeGear.wav"))
                 {
                     WavereaderDown = new WaveFileReader(@".\Scripts\EDE\bikeGear.wav");
-                    wavechanDown = new WaveChannel32(WavereaderDown);
+                    wavechanDown = new WaveChannel32(WavereaderDown) { PadWithZeroes = false };
                     volumeDown = config.GetValue<float>("Settings", "Global Volume Down", (float)30.0);
                     DSODown = new DirectSoundOut();
                     DSODown.Init(wavechanDown);
                     wavechanDown.Volume = volumeDown / 100;
                     DSODown.Play();
-                    DSODown.Dispose();
+                    DSODown.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
                 }
                 else { UI.ShowSubtitle("bikeGear.wav is not found!"); }
                 prevGear = Game.Player.Character.CurrentVehicle.CurrentGear;
@@ -335,13 +335,13 @@ namespace EnhancedDrivingExperience
                 if (System.IO.File.Exists(@".\Scripts\EDE\bikeGear.wav"))
                 {
                     WavereaderDown = new WaveFileReader(@".\Scripts\EDE\bikeGear.wav");
-                    wavechanDown = new WaveChannel32(WavereaderDown);
+                    wavechanDown = new WaveChannel32(WavereaderDown) { PadWithZeroes = false };
                     volumeDown = config.GetValue<float>("Settings", "Global Volume Down", (float)30.0);
                     DSODown = new DirectSoundOut();
                     DSODown.Init(wavechanDown);
                     wavechanDown.Volume = volumeDown / 100;
                     DSODown.Play();
-                    DSODown.Dispose();
+                    DSODown.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
                 }
                 else { UI.ShowSubtitle("bikeGear.wav is not found!"); }
                 prevGear = Game.Player.Character.CurrentVehicle.CurrentGear;
@@ -434,13 +434,13 @@ namespace EnhancedDrivingExperience
                         if (System.IO.File.Exists(@".\Scripts\EDE\engine.wav"))
                         {
                             WavereaderDown = new WaveFileReader(@".\Scripts\EDE\engine.wav");
-                            wavechanDown = new WaveChannel32(WavereaderDown);
+                            wavechanDown = new WaveChannel32(WavereaderDown) { PadWithZeroes = false };
                             volumeDown = config.GetValue<float>("Settings", "Global Volume Down", (float)30.0);
                             DSODown = new DirectSoundOut();
                             DSODown.Init(wavechanDown);
                             wavechanDown.Volume = volumeDown / 100;
                             DSODown.Play();
-                            DSODown.Dispose();
+                            DSODown.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
                         }
                         else { UI.ShowSubtitle("engine.wav is not found!"); }
 
@@ -517,13 +517,13 @@ namespace EnhancedDrivingExperience
                     if (System.IO.File.Exists(@".\Scripts\EDE\seatbeltBuk.wav"))
                     {
                         WavereaderDown = new WaveFileReader(@".\Scripts\EDE\seatbeltBuk.wav");
-                        wavechanDown = new WaveChannel32(WavereaderDown);
+                        wavechanDown = new WaveChannel32(WavereaderDown) { PadWithZeroes = false };
                         volumeDown = config.GetValue<float>("Settings", "Global Volume Down", (float)30.0);
                         DSODown = new DirectSoundOut();
                         DSODown.Init(wavechanDown);
                         wavechanDown.Volume = volumeDown / 100;
                         DSODown.Play();
-                        DSODown.Dispose();
+                        DSODown.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
                     }
                     else { UI.ShowSubtitle("seatbeltBUK.wav is not found!"); }
 
@@ -557,13 +557,13 @@ namespace EnhancedDrivingExperience
                     if (System.IO.File.Exists(@".\Scripts\EDE\seatbeltBuk.wav"))
                     {
                         WavereaderDown = new WaveFileReader(@".\Scripts\EDE\seatbeltBuk.wav");
-                        wavechanDown = new WaveChannel32(WavereaderDown);
+                        wavechanDown = new WaveChannel32(WavereaderDown) { PadWithZeroes = false };
                         volumeDown = config.GetValue<float>("Settings", "Global Volume Down", (float)30.0);
                         DSODown = new DirectSoundOut();
                         DSODown.Init(wavechanDown);
                         wavechanDown.Volume = volumeDown / 100;
                         DSODown.Play();
-                        DSODown.Dispose();
+                        DSODown.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
                     }
                     else { UI.ShowSubtitle("seatbeltBUK.wav is not found!"); }
 
@@ -599,13 +599,13 @@ namespace EnhancedDrivingExperience
                     if (System.IO.File.Exists(@".\Scripts\EDE\seatbeltBuk.wav"))
                     {
                         WavereaderDown = new WaveFileReader(@".\Scripts\EDE\seatbeltBuk.wav");
-                        wavechanDown = new WaveChannel32(WavereaderDown);
+                        wavechanDown = new WaveChannel32(WavereaderDown) { PadWithZeroes = false };
                         volumeDown = config.GetValue<float>("Settings", "Global Volume Down", (float)30.0);
                         DSODown = new DirectSoundOut();
                         DSODown.Init(wavechanDown);
                         wavechanDown.Volume = volumeDown / 100;
                         DSODown.Play();
-                        DSODown.Dispose();
+                        DSODown.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
                     }
                     else { UI.ShowSubtitle("seatbeltBUK.wav is not found!"); }
 
@@ -769,13 +769,13 @@ namespace EnhancedDrivingExperience
                         if (System.IO.File.Exists(@".\Scripts\EDE\handbrake.wav"))
                         {
                             WavereaderDown = new WaveFileReader(@".\Scripts\EDE\handbrake.wav");
-                            wavechanDown = new WaveChannel32(WavereaderDown);
+                            wavechanDown = new WaveChannel32(WavereaderDown) { PadWithZeroes = false };
                             volumeDown = config.GetValue<float>("Settings", "Global Volume Down", (float)30.0);
                             DSODown = new DirectSoundOut();
                             DSODown.Init(wavechanDown);
                             wavechanDown.Volume = volumeDown / 100;
                             DSODown.Play();
-                            DSODown.Dispose();
+                            DSODown.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
                         }
                         else { UI.ShowSubtitle("handbrake.wav is not found!"); }
                         if (handbrake)
@@ -804,13 +804,13 @@ namespace EnhancedDrivingExperience
                     if (System.IO.File.Exists(@".\Scripts\EDE\handbrake.wav"))
                     {
                         WavereaderDown = new WaveFileReader(@".\Scripts\EDE\handbrake.wav");
-                        wavechanDown = new WaveChannel32(WavereaderDown);
+                        wavechanDown = new WaveChannel32(WavereaderDown) { PadWithZeroes = false };
                         volumeDown = config.GetValue<float>("Settings", "Global Volume Down", (float)30.0);
                         DSODown = new DirectSoundOut();
                         DSODown.Init(wavechanDown);
                         wavechanDown.Volume = volumeDown / 100;
                         DSODown.Play();
-                        DSODown.Dispose();
+                        DSODown.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
                     }
                     else { UI.ShowSubtitle("handbrake.wav is not found!"); }
                     handOnHandbrake = true;
@@ -821,13 +821,13 @@ namespace EnhancedDrivingExperience
                     if (System.IO.File.Exists(@".\Scripts\EDE\bikeGear.wav"))
                     {
                         WavereaderDown = new WaveFileReader(@".\Scripts\EDE\bikeGear.wav");
-                        wavechanDown = new WaveChannel32(WavereaderDown);
+                        wavechanDown = new WaveChannel32(WavereaderDown) { PadWithZeroes = false };
                         volumeDown = config.GetValue<float>("Settings", "Global Volume Down", (float)30.0);
                         DSODown = new DirectSoundOut();
                         DSODown.Init(wavechanDown);
                         wavechanDown.Volume = volumeDown / 100;
                         DSODown.Play();
-                        DSODown.Dispose();
+                        DSODown.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
                     }
                     else { UI.ShowSubtitle("bikeGear.wav is not found!"); }
                     handbrake = false;
@@ -955,13 +955,13 @@ namespace EnhancedDrivingExperience
                 if (System.IO.File.Exists(@".\Scripts\EDE\indicator.wav"))
                 {
                     WavereaderDown = new WaveFileReader(@".\Scripts\EDE\indicator.wav");
-                    wavechanDown = new WaveChannel32(WavereaderDown);
+                    wavechanDown = new WaveChannel32(WavereaderDown) { PadWithZeroes = false };
                     volumeDown = config.GetValue<float>("Settings", "Global Volume Down", (float)30.0);
                     DSODown = new DirectSoundOut();
                     DSODown.Init(wavechanDown);
                     wavechanDown.Volume = volumeDown / 100;
                     DSODown.Play();
-                    DSODown.Dispose();
+                    DSODown.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
                 }
                 else { UI.ShowSubtitle("indicator.wav is not found!"); }
             }
@@ -1241,13 +1241,13 @@ namespace EnhancedDrivingExperience
                             if (Game.Player.Character.CurrentVehicle.EngineRunning)
                             {
                                 WavereaderDown = new WaveFileReader(@".\Scripts\EDE\indicator.wav");
-                                wavechanDown = new WaveChannel32(WavereaderDown);
+                                wavechanDown = new WaveChannel32(WavereaderDown) { PadWithZeroes = false };
                                 volumeDown = config.GetValue<float>("Settings", "Global Volume Down", (float)30.0);
                                 DSODown = new DirectSoundOut();
                                 DSODown.Init(wavechanDown);
                                 wavechanDown.Volume = volumeDown / 100;
                                 DSODown.Play();
-                                DSODown.Dispose();
+                                DSODown.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
                             }
                         }
                         else { UI.ShowSubtitle("indicator.wav is not found!"); }
@@ -1268,13 +1268,13 @@ namespace EnhancedDrivingExperience
                         if (Game.Player.Character.CurrentVehicle.EngineRunning && !Game.Player.Character.CurrentVehicle.IsStopped)
                         {
                             WavereaderDown = new WaveFileReader(@".\Scripts\EDE\chime.wav");
-                            wavechanDown = new WaveChannel32(WavereaderDown);
+                            wavechanDown = new WaveChannel32(WavereaderDown) { PadWithZeroes = false };
                             volumeDown = config.GetValue<float>("settings", "global volume down", (float)30.0);
                             DSODown = new DirectSoundOut();
                             DSODown.Init(wavechanDown);
                             wavechanDown.Volume = volumeDown / 100;
                             DSODown.Play();
-                            DSODown.Dispose();
+                            DSODown.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
                         }
                     }
                     else { UI.ShowSubtitle("chime.wav is not found!"); }
