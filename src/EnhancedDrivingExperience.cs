@@ -16,11 +16,11 @@ namespace EnhancedDrivingExperience
     {
         MenuPool modMenuPool;
         UIMenu mainMenu;
-        UIMenuItem AddVehicleInAutomaticeGearboxList;
-        UIMenuItem RemoveVehicleInAutomaticeGearboxList;
+        UIMenuItem AddVehicleInAutomaticGearboxList;
+        UIMenuItem RemoveVehicleInAutomaticGearboxList;
         private ScriptSettings config = ScriptSettings.Load("Scripts\\EDE\\EDE.ini");
         bool highPos = true, seatbelt = false, handbrakeKeyPressed = false, indicatorLeft, indicatorRight, indicatorSignal = false, handOnGearbox = false, handOnHandbrake = false, windowStat, handbrake, handIdle, hazardLights, collision = false, getHashBool = false, sleeping = false, engineStat, PedWitness = false, VehicleWitness = false;
-        int i = 0, s = 0, collisionTimer = 1, prevGear = 0, neautralStat = 0;
+        int i = 0, s = 0, collisionTimer = 1, prevGear = 0, neutralStat = 0;
         Ped Witness = null;
         Blip WitnessBlip = null;
 
@@ -42,15 +42,15 @@ namespace EnhancedDrivingExperience
         {
             Tick += OnTick;
             KeyDown += OnKeyDown;
-            KeyUp += OnKeyUP;
+            KeyUp += OnKeyUp;
 
             modMenuPool = new MenuPool();
             mainMenu = new UIMenu("EDE MENU", "SELECT AN OPTION");
             modMenuPool.Add(mainMenu);
-            AddVehicleInAutomaticeGearboxList = new UIMenuItem("Add this car in list");
-            mainMenu.AddItem(AddVehicleInAutomaticeGearboxList);
-            RemoveVehicleInAutomaticeGearboxList = new UIMenuItem("Remove this car from list");
-            mainMenu.AddItem(RemoveVehicleInAutomaticeGearboxList);
+            AddVehicleInAutomaticGearboxList = new UIMenuItem("Add this car in list");
+            mainMenu.AddItem(AddVehicleInAutomaticGearboxList);
+            RemoveVehicleInAutomaticGearboxList = new UIMenuItem("Remove this car from list");
+            mainMenu.AddItem(RemoveVehicleInAutomaticGearboxList);
             mainMenu.OnItemSelect += OnMainMenuItemSelect;
 
         }
@@ -59,16 +59,16 @@ namespace EnhancedDrivingExperience
         {
             modMenuPool = new MenuPool();
             mainMenu = new UIMenu("EDE MENU", "SELECT AN OPTION");
-            AddVehicleInAutomaticeGearboxList = new UIMenuItem("Add this car in list");
-            mainMenu.AddItem(AddVehicleInAutomaticeGearboxList);
-            RemoveVehicleInAutomaticeGearboxList = new UIMenuItem("Remove this car from list");
-            mainMenu.AddItem(RemoveVehicleInAutomaticeGearboxList);
+            AddVehicleInAutomaticGearboxList = new UIMenuItem("Add this car in list");
+            mainMenu.AddItem(AddVehicleInAutomaticGearboxList);
+            RemoveVehicleInAutomaticGearboxList = new UIMenuItem("Remove this car from list");
+            mainMenu.AddItem(RemoveVehicleInAutomaticGearboxList);
             mainMenu.OnItemSelect += OnMainMenuItemSelect;
         }
 
         void OnMainMenuItemSelect(UIMenu sender, UIMenuItem item, int index)
         {
-            if (item == AddVehicleInAutomaticeGearboxList)
+            if (item == AddVehicleInAutomaticGearboxList)
             {
                 string VehName = Function.Call<string>(Hash.GET_DISPLAY_NAME_FROM_VEHICLE_MODEL, VehHash);
                 if (Game.Player.Character.IsSittingInVehicle() && !Function.Call<bool>(Hash.IS_PED_IN_ANY_BOAT, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PED_IN_ANY_HELI, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PED_IN_ANY_PLANE, Game.Player.Character) && !Function.Call<bool>(Hash.IS_THIS_MODEL_A_QUADBIKE, VehHash) && !Function.Call<bool>(Hash.IS_THIS_MODEL_A_BICYCLE, VehHash) && !Function.Call<bool>(Hash.IS_PED_ON_ANY_BIKE, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PLAYER_FREE_AIMING, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PLAYER_FREE_AIMING, Game.Player))
@@ -89,7 +89,7 @@ namespace EnhancedDrivingExperience
                     }
                 }
             }
-            if (item == RemoveVehicleInAutomaticeGearboxList)
+            if (item == RemoveVehicleInAutomaticGearboxList)
 
             {
                 if (Game.Player.Character.IsSittingInVehicle() && !Function.Call<bool>(Hash.IS_PED_IN_ANY_BOAT, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PED_IN_ANY_HELI, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PED_IN_ANY_PLANE, Game.Player.Character) && !Function.Call<bool>(Hash.IS_THIS_MODEL_A_QUADBIKE, VehHash) && !Function.Call<bool>(Hash.IS_THIS_MODEL_A_BICYCLE, VehHash) && !Function.Call<bool>(Hash.IS_PED_ON_ANY_BIKE, Game.Player.Character))
@@ -259,7 +259,7 @@ namespace EnhancedDrivingExperience
 
         void Neutral()
         {
-            if (Function.Call<bool>(Hash.IS_PED_SITTING_IN_VEHICLE, Game.Player.Character, Game.Player.Character.CurrentVehicle) && !Function.Call<bool>(Hash.IS_PED_IN_ANY_BOAT, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PED_IN_ANY_HELI, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PED_IN_ANY_PLANE, Game.Player.Character) && Function.Call<int>(Hash.DECOR_GET_INT, Game.Player.Character.CurrentVehicle, "mt_neutral") != neautralStat && !Function.Call<bool>(Hash.IS_THIS_MODEL_A_QUADBIKE, VehHash) && !Function.Call<bool>(Hash.IS_THIS_MODEL_A_BICYCLE, VehHash) && !Function.Call<bool>(Hash.IS_PED_ON_ANY_BIKE, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PED_IN_ANY_SUB, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PED_DOING_DRIVEBY, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PLAYER_FREE_AIMING, Game.Player) && Game.Player.Character.CurrentVehicle != null)
+            if (Function.Call<bool>(Hash.IS_PED_SITTING_IN_VEHICLE, Game.Player.Character, Game.Player.Character.CurrentVehicle) && !Function.Call<bool>(Hash.IS_PED_IN_ANY_BOAT, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PED_IN_ANY_HELI, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PED_IN_ANY_PLANE, Game.Player.Character) && Function.Call<int>(Hash.DECOR_GET_INT, Game.Player.Character.CurrentVehicle, "mt_neutral") != neutralStat && !Function.Call<bool>(Hash.IS_THIS_MODEL_A_QUADBIKE, VehHash) && !Function.Call<bool>(Hash.IS_THIS_MODEL_A_BICYCLE, VehHash) && !Function.Call<bool>(Hash.IS_PED_ON_ANY_BIKE, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PED_IN_ANY_SUB, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PED_DOING_DRIVEBY, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PLAYER_FREE_AIMING, Game.Player) && Game.Player.Character.CurrentVehicle != null)
             {
                 Function.Call(Hash.REQUEST_ANIM_DICT, "cellphone@in_car@low@ds");
                 Game.Player.Character.Task.ClearAll();
@@ -278,7 +278,7 @@ namespace EnhancedDrivingExperience
                 }
                 else { UI.ShowSubtitle("gear.wav is not found!"); }
                 Wait(100);
-                neautralStat = Function.Call<int>(Hash.DECOR_GET_INT, Game.Player.Character.CurrentVehicle, "mt_neutral");
+                neutralStat = Function.Call<int>(Hash.DECOR_GET_INT, Game.Player.Character.CurrentVehicle, "mt_neutral");
             }
         }
 
@@ -383,7 +383,7 @@ namespace EnhancedDrivingExperience
             Function.Call(Hash._ADD_TEXT_COMPONENT_STRING, text);
             Function.Call(Hash._DISPLAY_HELP_TEXT_FROM_STRING_LABEL, 0, 0, 1, -1);
         }
-        void OnKeyUP(object sender, KeyEventArgs e)
+        void OnKeyUp(object sender, KeyEventArgs e)
         {
 
         }
@@ -1200,7 +1200,7 @@ namespace EnhancedDrivingExperience
                             {
                                 GearShift();
                             }
-                            if (Function.Call<int>(Hash.DECOR_GET_INT, Game.Player.Character.CurrentVehicle, "mt_neutral") != neautralStat)
+                            if (Function.Call<int>(Hash.DECOR_GET_INT, Game.Player.Character.CurrentVehicle, "mt_neutral") != neutralStat)
                             {
                                 Neutral();
                             }
