@@ -24,9 +24,9 @@ namespace EnhancedDrivingExperience
         Ped Witness = null;
         Blip WitnessBlip = null;
 
-        WaveFileReader WavereaderDown = null;
-        WaveChannel32 wavechanDown = null;
-        DirectSoundOut DSODown = null;
+        WaveFileReader waveReader = null;
+        WaveChannel32 waveChannel = null;
+        DirectSoundOut soundOut = null;
         float volumeDown;
 
         uint VehHash;
@@ -124,14 +124,14 @@ namespace EnhancedDrivingExperience
             Function.Call(Hash.TASK_PLAY_ANIM, Game.Player.Character, "skydive@parachute@", "chute_off", 3.5f, -1.0, -1, 48, 0, 0, 0, 0);
             if (System.IO.File.Exists(@".\Scripts\EDE\seatbelt.wav"))
             {
-                WavereaderDown = new WaveFileReader(@".\Scripts\EDE\seatbelt.wav");
-                wavechanDown = new WaveChannel32(WavereaderDown) { PadWithZeroes = false };
+                waveReader = new WaveFileReader(@".\Scripts\EDE\seatbelt.wav");
+                waveChannel = new WaveChannel32(waveReader) { PadWithZeroes = false };
                 volumeDown = config.GetValue<float>("Settings", "Global Volume Down", (float)30.0);
-                DSODown = new DirectSoundOut();
-                DSODown.Init(wavechanDown);
-                wavechanDown.Volume = volumeDown / 50;
-                DSODown.Play();
-                DSODown.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
+                soundOut = new DirectSoundOut();
+                soundOut.Init(waveChannel);
+                waveChannel.Volume = volumeDown / 50;
+                soundOut.Play();
+                soundOut.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
             }
             else { UI.ShowSubtitle("seatbelt.wav is not found!"); }
             Wait(650);
@@ -142,14 +142,14 @@ namespace EnhancedDrivingExperience
             Function.Call(Hash.TASK_PLAY_ANIM, Game.Player.Character, "move_action@p_m_one@holster", "1h_holster_unarmed", 1.0f, -1f, -1, 48, 0, 0, 0, 0);
             if (System.IO.File.Exists(@".\Scripts\EDE\seatbeltBuk.wav"))
             {
-                WavereaderDown = new WaveFileReader(@".\Scripts\EDE\seatbeltBuk.wav");
-                wavechanDown = new WaveChannel32(WavereaderDown) { PadWithZeroes = false };
+                waveReader = new WaveFileReader(@".\Scripts\EDE\seatbeltBuk.wav");
+                waveChannel = new WaveChannel32(waveReader) { PadWithZeroes = false };
                 volumeDown = config.GetValue<float>("Settings", "Global Volume Down", (float)30.0);
-                DSODown = new DirectSoundOut();
-                DSODown.Init(wavechanDown);
-                wavechanDown.Volume = volumeDown / 70;
-                DSODown.Play();
-                DSODown.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
+                soundOut = new DirectSoundOut();
+                soundOut.Init(waveChannel);
+                waveChannel.Volume = volumeDown / 70;
+                soundOut.Play();
+                soundOut.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
             }
             else { UI.ShowSubtitle("seatbeltBuk.wav is not found!"); }
 
@@ -166,15 +166,15 @@ namespace EnhancedDrivingExperience
             Function.Call(Hash.TASK_PLAY_ANIM, Game.Player.Character, "move_action@p_m_one@holster", "1h_holster_unarmed", 1.0f, -1f, -1, 48, 0, 0, 0, 0);
             if (System.IO.File.Exists(@".\Scripts\EDE\seatbeltBuk.wav"))
             {
-                WavereaderDown = new WaveFileReader(@".\Scripts\EDE\seatbeltBuk.wav");
-                wavechanDown = new WaveChannel32(WavereaderDown) { PadWithZeroes = false };
+                waveReader = new WaveFileReader(@".\Scripts\EDE\seatbeltBuk.wav");
+                waveChannel = new WaveChannel32(waveReader) { PadWithZeroes = false };
                 volumeDown = config.GetValue<float>("Settings", "Global Volume Down", (float)30.0);
-                DSODown = new DirectSoundOut();
-                DSODown.Init(wavechanDown);
-                wavechanDown.Volume = volumeDown / 70;
-                DSODown.Play();
+                soundOut = new DirectSoundOut();
+                soundOut.Init(waveChannel);
+                waveChannel.Volume = volumeDown / 70;
+                soundOut.Play();
 
-                DSODown.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
+                soundOut.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
             }
             else { UI.ShowSubtitle("seatbeltBuk.wav is not found!"); }
             Wait(700);
@@ -184,15 +184,15 @@ namespace EnhancedDrivingExperience
             Function.Call(Hash.TASK_PLAY_ANIM, Game.Player.Character, "skydive@parachute@", "chute_off", 1.3f, -1.0, -1, 48, 0, 0, 0, 0);
             if (System.IO.File.Exists(@".\Scripts\EDE\seatbelt.wav"))
             {
-                WavereaderDown = new WaveFileReader(@".\Scripts\EDE\seatbelt.wav");
-                wavechanDown = new WaveChannel32(WavereaderDown) { PadWithZeroes = false };
+                waveReader = new WaveFileReader(@".\Scripts\EDE\seatbelt.wav");
+                waveChannel = new WaveChannel32(waveReader) { PadWithZeroes = false };
                 volumeDown = config.GetValue<float>("Settings", "Global Volume Down", (float)30.0);
-                DSODown = new DirectSoundOut();
-                DSODown.Init(wavechanDown);
-                wavechanDown.Volume = volumeDown / 50;
-                DSODown.Play();
+                soundOut = new DirectSoundOut();
+                soundOut.Init(waveChannel);
+                waveChannel.Volume = volumeDown / 50;
+                soundOut.Play();
 
-                DSODown.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
+                soundOut.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
             }
             else { UI.ShowSubtitle("seatbelt.wav is not found!"); }
 
@@ -206,14 +206,14 @@ namespace EnhancedDrivingExperience
         {
             if (System.IO.File.Exists(@".\Scripts\EDE\window.wav"))
             {
-                WavereaderDown = new WaveFileReader(@".\Scripts\EDE\window.wav");
-                wavechanDown = new WaveChannel32(WavereaderDown) { PadWithZeroes = false };
+                waveReader = new WaveFileReader(@".\Scripts\EDE\window.wav");
+                waveChannel = new WaveChannel32(waveReader) { PadWithZeroes = false };
                 volumeDown = config.GetValue<float>("Settings", "Global Volume Down", (float)30.0);
-                DSODown = new DirectSoundOut();
-                DSODown.Init(wavechanDown);
-                wavechanDown.Volume = volumeDown / 100;
-                DSODown.Play();
-                DSODown.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
+                soundOut = new DirectSoundOut();
+                soundOut.Init(waveChannel);
+                waveChannel.Volume = volumeDown / 100;
+                soundOut.Play();
+                soundOut.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
             }
             else { UI.ShowSubtitle("window.wav is not found!"); }
         }
@@ -267,14 +267,14 @@ namespace EnhancedDrivingExperience
                 Wait(400);
                 if (System.IO.File.Exists(@".\Scripts\EDE\gear.wav"))
                 {
-                    WavereaderDown = new WaveFileReader(@".\Scripts\EDE\gear.wav");
-                    wavechanDown = new WaveChannel32(WavereaderDown) { PadWithZeroes = false };
+                    waveReader = new WaveFileReader(@".\Scripts\EDE\gear.wav");
+                    waveChannel = new WaveChannel32(waveReader) { PadWithZeroes = false };
                     volumeDown = config.GetValue<float>("Settings", "Global Volume Down", (float)30.0);
-                    DSODown = new DirectSoundOut();
-                    DSODown.Init(wavechanDown);
-                    wavechanDown.Volume = volumeDown / 100;
-                    DSODown.Play();
-                    DSODown.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
+                    soundOut = new DirectSoundOut();
+                    soundOut.Init(waveChannel);
+                    waveChannel.Volume = volumeDown / 100;
+                    soundOut.Play();
+                    soundOut.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
                 }
                 else { UI.ShowSubtitle("gear.wav is not found!"); }
                 Wait(100);
@@ -292,14 +292,14 @@ namespace EnhancedDrivingExperience
                 Wait(400);
                 if (System.IO.File.Exists(@".\Scripts\EDE\gear.wav"))
                 {
-                    WavereaderDown = new WaveFileReader(@".\Scripts\EDE\gear.wav");
-                    wavechanDown = new WaveChannel32(WavereaderDown) { PadWithZeroes = false };
+                    waveReader = new WaveFileReader(@".\Scripts\EDE\gear.wav");
+                    waveChannel = new WaveChannel32(waveReader) { PadWithZeroes = false };
                     volumeDown = config.GetValue<float>("Settings", "Global Volume Down", (float)30.0);
-                    DSODown = new DirectSoundOut();
-                    DSODown.Init(wavechanDown);
-                    wavechanDown.Volume = volumeDown / 100;
-                    DSODown.Play();
-                    DSODown.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
+                    soundOut = new DirectSoundOut();
+                    soundOut.Init(waveChannel);
+                    waveChannel.Volume = volumeDown / 100;
+                    soundOut.Play();
+                    soundOut.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
                 }
                 else { UI.ShowSubtitle("gear.wav is not found!"); }
                 Wait(100);
@@ -314,14 +314,14 @@ namespace EnhancedDrivingExperience
                 Wait(200);
                 if (System.IO.File.Exists(@".\Scripts\EDE\bikeGear.wav"))
                 {
-                    WavereaderDown = new WaveFileReader(@".\Scripts\EDE\bikeGear.wav");
-                    wavechanDown = new WaveChannel32(WavereaderDown) { PadWithZeroes = false };
+                    waveReader = new WaveFileReader(@".\Scripts\EDE\bikeGear.wav");
+                    waveChannel = new WaveChannel32(waveReader) { PadWithZeroes = false };
                     volumeDown = config.GetValue<float>("Settings", "Global Volume Down", (float)30.0);
-                    DSODown = new DirectSoundOut();
-                    DSODown.Init(wavechanDown);
-                    wavechanDown.Volume = volumeDown / 100;
-                    DSODown.Play();
-                    DSODown.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
+                    soundOut = new DirectSoundOut();
+                    soundOut.Init(waveChannel);
+                    waveChannel.Volume = volumeDown / 100;
+                    soundOut.Play();
+                    soundOut.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
                 }
                 else { UI.ShowSubtitle("bikeGear.wav is not found!"); }
                 prevGear = Game.Player.Character.CurrentVehicle.CurrentGear;
@@ -334,14 +334,14 @@ namespace EnhancedDrivingExperience
                 Wait(200);
                 if (System.IO.File.Exists(@".\Scripts\EDE\bikeGear.wav"))
                 {
-                    WavereaderDown = new WaveFileReader(@".\Scripts\EDE\bikeGear.wav");
-                    wavechanDown = new WaveChannel32(WavereaderDown) { PadWithZeroes = false };
+                    waveReader = new WaveFileReader(@".\Scripts\EDE\bikeGear.wav");
+                    waveChannel = new WaveChannel32(waveReader) { PadWithZeroes = false };
                     volumeDown = config.GetValue<float>("Settings", "Global Volume Down", (float)30.0);
-                    DSODown = new DirectSoundOut();
-                    DSODown.Init(wavechanDown);
-                    wavechanDown.Volume = volumeDown / 100;
-                    DSODown.Play();
-                    DSODown.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
+                    soundOut = new DirectSoundOut();
+                    soundOut.Init(waveChannel);
+                    waveChannel.Volume = volumeDown / 100;
+                    soundOut.Play();
+                    soundOut.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
                 }
                 else { UI.ShowSubtitle("bikeGear.wav is not found!"); }
                 prevGear = Game.Player.Character.CurrentVehicle.CurrentGear;
@@ -433,14 +433,14 @@ namespace EnhancedDrivingExperience
                         Game.Player.Character.Task.ClearAll();
                         if (System.IO.File.Exists(@".\Scripts\EDE\engine.wav"))
                         {
-                            WavereaderDown = new WaveFileReader(@".\Scripts\EDE\engine.wav");
-                            wavechanDown = new WaveChannel32(WavereaderDown) { PadWithZeroes = false };
+                            waveReader = new WaveFileReader(@".\Scripts\EDE\engine.wav");
+                            waveChannel = new WaveChannel32(waveReader) { PadWithZeroes = false };
                             volumeDown = config.GetValue<float>("Settings", "Global Volume Down", (float)30.0);
-                            DSODown = new DirectSoundOut();
-                            DSODown.Init(wavechanDown);
-                            wavechanDown.Volume = volumeDown / 100;
-                            DSODown.Play();
-                            DSODown.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
+                            soundOut = new DirectSoundOut();
+                            soundOut.Init(waveChannel);
+                            waveChannel.Volume = volumeDown / 100;
+                            soundOut.Play();
+                            soundOut.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
                         }
                         else { UI.ShowSubtitle("engine.wav is not found!"); }
 
@@ -516,14 +516,14 @@ namespace EnhancedDrivingExperience
                     Function.Call(Hash.TASK_PLAY_ANIM, Game.Player.Character, "veh@driveby@first_person@passenger_right_handed@throw", "outro_90l", 1.5f, -4.10f, -1, 48, 0, 0, 0, 0);
                     if (System.IO.File.Exists(@".\Scripts\EDE\seatbeltBuk.wav"))
                     {
-                        WavereaderDown = new WaveFileReader(@".\Scripts\EDE\seatbeltBuk.wav");
-                        wavechanDown = new WaveChannel32(WavereaderDown) { PadWithZeroes = false };
+                        waveReader = new WaveFileReader(@".\Scripts\EDE\seatbeltBuk.wav");
+                        waveChannel = new WaveChannel32(waveReader) { PadWithZeroes = false };
                         volumeDown = config.GetValue<float>("Settings", "Global Volume Down", (float)30.0);
-                        DSODown = new DirectSoundOut();
-                        DSODown.Init(wavechanDown);
-                        wavechanDown.Volume = volumeDown / 100;
-                        DSODown.Play();
-                        DSODown.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
+                        soundOut = new DirectSoundOut();
+                        soundOut.Init(waveChannel);
+                        waveChannel.Volume = volumeDown / 100;
+                        soundOut.Play();
+                        soundOut.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
                     }
                     else { UI.ShowSubtitle("seatbeltBUK.wav is not found!"); }
 
@@ -556,14 +556,14 @@ namespace EnhancedDrivingExperience
                     Function.Call(Hash.TASK_PLAY_ANIM, Game.Player.Character, "veh@driveby@first_person@passenger_right_handed@throw", "outro_90l", 1.5f, -4.10f, -1, 48, 0, 0, 0, 0);
                     if (System.IO.File.Exists(@".\Scripts\EDE\seatbeltBuk.wav"))
                     {
-                        WavereaderDown = new WaveFileReader(@".\Scripts\EDE\seatbeltBuk.wav");
-                        wavechanDown = new WaveChannel32(WavereaderDown) { PadWithZeroes = false };
+                        waveReader = new WaveFileReader(@".\Scripts\EDE\seatbeltBuk.wav");
+                        waveChannel = new WaveChannel32(waveReader) { PadWithZeroes = false };
                         volumeDown = config.GetValue<float>("Settings", "Global Volume Down", (float)30.0);
-                        DSODown = new DirectSoundOut();
-                        DSODown.Init(wavechanDown);
-                        wavechanDown.Volume = volumeDown / 100;
-                        DSODown.Play();
-                        DSODown.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
+                        soundOut = new DirectSoundOut();
+                        soundOut.Init(waveChannel);
+                        waveChannel.Volume = volumeDown / 100;
+                        soundOut.Play();
+                        soundOut.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
                     }
                     else { UI.ShowSubtitle("seatbeltBUK.wav is not found!"); }
 
@@ -598,14 +598,14 @@ namespace EnhancedDrivingExperience
                     Game.Player.Character.Task.ClearAll();
                     if (System.IO.File.Exists(@".\Scripts\EDE\seatbeltBuk.wav"))
                     {
-                        WavereaderDown = new WaveFileReader(@".\Scripts\EDE\seatbeltBuk.wav");
-                        wavechanDown = new WaveChannel32(WavereaderDown) { PadWithZeroes = false };
+                        waveReader = new WaveFileReader(@".\Scripts\EDE\seatbeltBuk.wav");
+                        waveChannel = new WaveChannel32(waveReader) { PadWithZeroes = false };
                         volumeDown = config.GetValue<float>("Settings", "Global Volume Down", (float)30.0);
-                        DSODown = new DirectSoundOut();
-                        DSODown.Init(wavechanDown);
-                        wavechanDown.Volume = volumeDown / 100;
-                        DSODown.Play();
-                        DSODown.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
+                        soundOut = new DirectSoundOut();
+                        soundOut.Init(waveChannel);
+                        waveChannel.Volume = volumeDown / 100;
+                        soundOut.Play();
+                        soundOut.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
                     }
                     else { UI.ShowSubtitle("seatbeltBUK.wav is not found!"); }
 
@@ -768,14 +768,14 @@ namespace EnhancedDrivingExperience
                         Wait(390);
                         if (System.IO.File.Exists(@".\Scripts\EDE\handbrake.wav"))
                         {
-                            WavereaderDown = new WaveFileReader(@".\Scripts\EDE\handbrake.wav");
-                            wavechanDown = new WaveChannel32(WavereaderDown) { PadWithZeroes = false };
+                            waveReader = new WaveFileReader(@".\Scripts\EDE\handbrake.wav");
+                            waveChannel = new WaveChannel32(waveReader) { PadWithZeroes = false };
                             volumeDown = config.GetValue<float>("Settings", "Global Volume Down", (float)30.0);
-                            DSODown = new DirectSoundOut();
-                            DSODown.Init(wavechanDown);
-                            wavechanDown.Volume = volumeDown / 100;
-                            DSODown.Play();
-                            DSODown.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
+                            soundOut = new DirectSoundOut();
+                            soundOut.Init(waveChannel);
+                            waveChannel.Volume = volumeDown / 100;
+                            soundOut.Play();
+                            soundOut.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
                         }
                         else { UI.ShowSubtitle("handbrake.wav is not found!"); }
                         if (handbrake)
@@ -803,14 +803,14 @@ namespace EnhancedDrivingExperience
                     Function.Call(Hash.STOP_ANIM_TASK, Game.Player.Character, "weapon@w_sp_jerrycan", "holster", 25);
                     if (System.IO.File.Exists(@".\Scripts\EDE\handbrake.wav"))
                     {
-                        WavereaderDown = new WaveFileReader(@".\Scripts\EDE\handbrake.wav");
-                        wavechanDown = new WaveChannel32(WavereaderDown) { PadWithZeroes = false };
+                        waveReader = new WaveFileReader(@".\Scripts\EDE\handbrake.wav");
+                        waveChannel = new WaveChannel32(waveReader) { PadWithZeroes = false };
                         volumeDown = config.GetValue<float>("Settings", "Global Volume Down", (float)30.0);
-                        DSODown = new DirectSoundOut();
-                        DSODown.Init(wavechanDown);
-                        wavechanDown.Volume = volumeDown / 100;
-                        DSODown.Play();
-                        DSODown.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
+                        soundOut = new DirectSoundOut();
+                        soundOut.Init(waveChannel);
+                        waveChannel.Volume = volumeDown / 100;
+                        soundOut.Play();
+                        soundOut.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
                     }
                     else { UI.ShowSubtitle("handbrake.wav is not found!"); }
                     handOnHandbrake = true;
@@ -820,14 +820,14 @@ namespace EnhancedDrivingExperience
                     Wait(500);
                     if (System.IO.File.Exists(@".\Scripts\EDE\bikeGear.wav"))
                     {
-                        WavereaderDown = new WaveFileReader(@".\Scripts\EDE\bikeGear.wav");
-                        wavechanDown = new WaveChannel32(WavereaderDown) { PadWithZeroes = false };
+                        waveReader = new WaveFileReader(@".\Scripts\EDE\bikeGear.wav");
+                        waveChannel = new WaveChannel32(waveReader) { PadWithZeroes = false };
                         volumeDown = config.GetValue<float>("Settings", "Global Volume Down", (float)30.0);
-                        DSODown = new DirectSoundOut();
-                        DSODown.Init(wavechanDown);
-                        wavechanDown.Volume = volumeDown / 100;
-                        DSODown.Play();
-                        DSODown.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
+                        soundOut = new DirectSoundOut();
+                        soundOut.Init(waveChannel);
+                        waveChannel.Volume = volumeDown / 100;
+                        soundOut.Play();
+                        soundOut.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
                     }
                     else { UI.ShowSubtitle("bikeGear.wav is not found!"); }
                     handbrake = false;
@@ -954,14 +954,14 @@ namespace EnhancedDrivingExperience
                 Game.Player.Character.Task.ClearAll();
                 if (System.IO.File.Exists(@".\Scripts\EDE\indicator.wav"))
                 {
-                    WavereaderDown = new WaveFileReader(@".\Scripts\EDE\indicator.wav");
-                    wavechanDown = new WaveChannel32(WavereaderDown) { PadWithZeroes = false };
+                    waveReader = new WaveFileReader(@".\Scripts\EDE\indicator.wav");
+                    waveChannel = new WaveChannel32(waveReader) { PadWithZeroes = false };
                     volumeDown = config.GetValue<float>("Settings", "Global Volume Down", (float)30.0);
-                    DSODown = new DirectSoundOut();
-                    DSODown.Init(wavechanDown);
-                    wavechanDown.Volume = volumeDown / 100;
-                    DSODown.Play();
-                    DSODown.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
+                    soundOut = new DirectSoundOut();
+                    soundOut.Init(waveChannel);
+                    waveChannel.Volume = volumeDown / 100;
+                    soundOut.Play();
+                    soundOut.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
                 }
                 else { UI.ShowSubtitle("indicator.wav is not found!"); }
             }
@@ -1240,14 +1240,14 @@ namespace EnhancedDrivingExperience
                         {
                             if (Game.Player.Character.CurrentVehicle.EngineRunning)
                             {
-                                WavereaderDown = new WaveFileReader(@".\Scripts\EDE\indicator.wav");
-                                wavechanDown = new WaveChannel32(WavereaderDown) { PadWithZeroes = false };
+                                waveReader = new WaveFileReader(@".\Scripts\EDE\indicator.wav");
+                                waveChannel = new WaveChannel32(waveReader) { PadWithZeroes = false };
                                 volumeDown = config.GetValue<float>("Settings", "Global Volume Down", (float)30.0);
-                                DSODown = new DirectSoundOut();
-                                DSODown.Init(wavechanDown);
-                                wavechanDown.Volume = volumeDown / 100;
-                                DSODown.Play();
-                                DSODown.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
+                                soundOut = new DirectSoundOut();
+                                soundOut.Init(waveChannel);
+                                waveChannel.Volume = volumeDown / 100;
+                                soundOut.Play();
+                                soundOut.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
                             }
                         }
                         else { UI.ShowSubtitle("indicator.wav is not found!"); }
@@ -1267,14 +1267,14 @@ namespace EnhancedDrivingExperience
                     {
                         if (Game.Player.Character.CurrentVehicle.EngineRunning && !Game.Player.Character.CurrentVehicle.IsStopped)
                         {
-                            WavereaderDown = new WaveFileReader(@".\Scripts\EDE\chime.wav");
-                            wavechanDown = new WaveChannel32(WavereaderDown) { PadWithZeroes = false };
+                            waveReader = new WaveFileReader(@".\Scripts\EDE\chime.wav");
+                            waveChannel = new WaveChannel32(waveReader) { PadWithZeroes = false };
                             volumeDown = config.GetValue<float>("settings", "global volume down", (float)30.0);
-                            DSODown = new DirectSoundOut();
-                            DSODown.Init(wavechanDown);
-                            wavechanDown.Volume = volumeDown / 100;
-                            DSODown.Play();
-                            DSODown.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
+                            soundOut = new DirectSoundOut();
+                            soundOut.Init(waveChannel);
+                            waveChannel.Volume = volumeDown / 100;
+                            soundOut.Play();
+                            soundOut.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
                         }
                     }
                     else { UI.ShowSubtitle("chime.wav is not found!"); }
