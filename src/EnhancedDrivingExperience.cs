@@ -19,8 +19,8 @@ namespace EnhancedDrivingExperience
         UIMenuItem AddVehicleInAutomaticGearboxList;
         UIMenuItem RemoveVehicleInAutomaticGearboxList;
         private ScriptSettings config = ScriptSettings.Load("Scripts\\EDE\\EDE.ini");
-        bool highPos = true, seatbelt = false, handbrakeKeyPressed = false, indicatorLeft, indicatorRight, indicatorSignal = false, handOnGearbox = false, handOnHandbrake = false, windowStat, handbrake, handIdle, hazardLights, collision = false, getHashBool = false, sleeping = false, engineStat, PedWitness = false, VehicleWitness = false;
-        int i = 0, s = 0, collisionTimer = 1, prevGear = 0, neutralStat = 0;
+        bool highPos = true, seatbelt = false, handbrakeKeyPressed = false, indicatorLeft, indicatorRight, indicatorSignal = false, handOnGearbox = false, handOnHandbrake = false, windowStat, handbrake, handIdle, hazardLights, collision = false, vehHashKnown = false, sleeping = false, engineStat, PedWitness = false, VehicleWitness = false;
+        int indicatorTicks = 0, chimeTicks = 0, collisionTimer = 1, prevGear = 0, neutralStat = 0;
         Ped Witness = null;
         Blip WitnessBlip = null;
 
@@ -971,10 +971,10 @@ namespace EnhancedDrivingExperience
                 modMenuPool.ProcessMenus();
             }
 
-            if (Game.Player.Character.IsSittingInVehicle() && !getHashBool)
+            if (Game.Player.Character.IsSittingInVehicle() && !vehHashKnown)
             {
                 VehHash = Function.Call<uint>(Hash.GET_ENTITY_MODEL, Game.Player.Character.CurrentVehicle);
-                getHashBool = true;
+                vehHashKnown = true;
             }
 
             if (!Game.Player.Character.IsInVehicle() || Game.Player.Character.CurrentVehicle == null)
@@ -983,7 +983,7 @@ namespace EnhancedDrivingExperience
                 handIdle = false;
                 handOnGearbox = false;
                 handOnHandbrake = false;
-                getHashBool = false;
+                vehHashKnown = false;
             }
 
             //Crash effects
@@ -1232,10 +1232,10 @@ namespace EnhancedDrivingExperience
                 float tickRate = config.GetValue<float>("Settings", "Indicator_Ticking_Rate", (float)59);
                 if (indicatorSignal && Function.Call<bool>(Hash.IS_PED_SITTING_IN_VEHICLE, Game.Player.Character, Game.Player.Character.CurrentVehicle) && !Function.Call<bool>(Hash.IS_PED_ON_ANY_BIKE, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PED_IN_ANY_BOAT, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PED_IN_ANY_HELI, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PED_IN_ANY_PLANE, Game.Player.Character) && Game.Player.Character.CurrentVehicle != null)
                 {
-                    i++;
-                    if (i == tickRate)
+                    indicatorTicks++;
+                    if (indicatorTicks == tickRate)
                     {
-                        i = 0;
+                        indicatorTicks = 0;
                         if (System.IO.File.Exists(@".\Scripts\EDE\indicator.wav"))
                         {
                             if (Game.Player.Character.CurrentVehicle.EngineRunning)
@@ -1259,10 +1259,10 @@ namespace EnhancedDrivingExperience
             if (config.GetValue<bool>("settings", "SeatbeltControl", true) && config.GetValue<bool>("settings", "seatbelt_sounds", false) && !Function.Call<bool>(Hash.IS_PED_ON_ANY_BIKE, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PED_IN_ANY_BOAT, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PED_IN_ANY_HELI, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PED_IN_ANY_PLANE, Game.Player.Character) && !Function.Call<bool>(Hash.IS_THIS_MODEL_A_QUADBIKE, VehHash) && !Function.Call<bool>(Hash.IS_THIS_MODEL_A_BICYCLE, VehHash) && !seatbelt && Game.Player.Character.IsSittingInVehicle() && Game.Player.Character.CurrentVehicle != null)
             {
                 float chimeRate = config.GetValue<float>("settings", "seatbelt_sound_play_rate", (float)150);
-                s++;
-                if (s == chimeRate)
+                chimeTicks++;
+                if (chimeTicks == chimeRate)
                 {
-                    s = 0;
+                    chimeTicks = 0;
                     if (System.IO.File.Exists(@".\Scripts\EDE\chime.wav"))
                     {
                         if (Game.Player.Character.CurrentVehicle.EngineRunning && !Game.Player.Character.CurrentVehicle.IsStopped)
