@@ -126,7 +126,7 @@ namespace EnhancedDrivingExperience
             {
                 waveReader = new WaveFileReader(@".\Scripts\EDE\seatbelt.wav");
                 waveChannel = new WaveChannel32(waveReader) { PadWithZeroes = false };
-                volumeDown = config.GetValue<float>("Settings", "Global Volume Down", (float)30.0);
+                volumeDown = config.GetValue<float>("Settings", "Global Volume Down", 30f);
                 soundOut = new DirectSoundOut();
                 soundOut.Init(waveChannel);
                 waveChannel.Volume = volumeDown / 50;
@@ -144,7 +144,7 @@ namespace EnhancedDrivingExperience
             {
                 waveReader = new WaveFileReader(@".\Scripts\EDE\seatbeltBuk.wav");
                 waveChannel = new WaveChannel32(waveReader) { PadWithZeroes = false };
-                volumeDown = config.GetValue<float>("Settings", "Global Volume Down", (float)30.0);
+                volumeDown = config.GetValue<float>("Settings", "Global Volume Down", 30f);
                 soundOut = new DirectSoundOut();
                 soundOut.Init(waveChannel);
                 waveChannel.Volume = volumeDown / 70;
@@ -168,7 +168,7 @@ namespace EnhancedDrivingExperience
             {
                 waveReader = new WaveFileReader(@".\Scripts\EDE\seatbeltBuk.wav");
                 waveChannel = new WaveChannel32(waveReader) { PadWithZeroes = false };
-                volumeDown = config.GetValue<float>("Settings", "Global Volume Down", (float)30.0);
+                volumeDown = config.GetValue<float>("Settings", "Global Volume Down", 30f);
                 soundOut = new DirectSoundOut();
                 soundOut.Init(waveChannel);
                 waveChannel.Volume = volumeDown / 70;
@@ -186,7 +186,7 @@ namespace EnhancedDrivingExperience
             {
                 waveReader = new WaveFileReader(@".\Scripts\EDE\seatbelt.wav");
                 waveChannel = new WaveChannel32(waveReader) { PadWithZeroes = false };
-                volumeDown = config.GetValue<float>("Settings", "Global Volume Down", (float)30.0);
+                volumeDown = config.GetValue<float>("Settings", "Global Volume Down", 30f);
                 soundOut = new DirectSoundOut();
                 soundOut.Init(waveChannel);
                 waveChannel.Volume = volumeDown / 50;
@@ -208,7 +208,7 @@ namespace EnhancedDrivingExperience
             {
                 waveReader = new WaveFileReader(@".\Scripts\EDE\window.wav");
                 waveChannel = new WaveChannel32(waveReader) { PadWithZeroes = false };
-                volumeDown = config.GetValue<float>("Settings", "Global Volume Down", (float)30.0);
+                volumeDown = config.GetValue<float>("Settings", "Global Volume Down", 30f);
                 soundOut = new DirectSoundOut();
                 soundOut.Init(waveChannel);
                 waveChannel.Volume = volumeDown / 100;
@@ -269,7 +269,7 @@ namespace EnhancedDrivingExperience
                 {
                     waveReader = new WaveFileReader(@".\Scripts\EDE\gear.wav");
                     waveChannel = new WaveChannel32(waveReader) { PadWithZeroes = false };
-                    volumeDown = config.GetValue<float>("Settings", "Global Volume Down", (float)30.0);
+                    volumeDown = config.GetValue<float>("Settings", "Global Volume Down", 30f);
                     soundOut = new DirectSoundOut();
                     soundOut.Init(waveChannel);
                     waveChannel.Volume = volumeDown / 100;
@@ -294,7 +294,7 @@ namespace EnhancedDrivingExperience
                 {
                     waveReader = new WaveFileReader(@".\Scripts\EDE\gear.wav");
                     waveChannel = new WaveChannel32(waveReader) { PadWithZeroes = false };
-                    volumeDown = config.GetValue<float>("Settings", "Global Volume Down", (float)30.0);
+                    volumeDown = config.GetValue<float>("Settings", "Global Volume Down", 30f);
                     soundOut = new DirectSoundOut();
                     soundOut.Init(waveChannel);
                     waveChannel.Volume = volumeDown / 100;
@@ -316,7 +316,7 @@ namespace EnhancedDrivingExperience
                 {
                     waveReader = new WaveFileReader(@".\Scripts\EDE\bikeGear.wav");
                     waveChannel = new WaveChannel32(waveReader) { PadWithZeroes = false };
-                    volumeDown = config.GetValue<float>("Settings", "Global Volume Down", (float)30.0);
+                    volumeDown = config.GetValue<float>("Settings", "Global Volume Down", 30f);
                     soundOut = new DirectSoundOut();
                     soundOut.Init(waveChannel);
                     waveChannel.Volume = volumeDown / 100;
@@ -336,7 +336,7 @@ namespace EnhancedDrivingExperience
                 {
                     waveReader = new WaveFileReader(@".\Scripts\EDE\bikeGear.wav");
                     waveChannel = new WaveChannel32(waveReader) { PadWithZeroes = false };
-                    volumeDown = config.GetValue<float>("Settings", "Global Volume Down", (float)30.0);
+                    volumeDown = config.GetValue<float>("Settings", "Global Volume Down", 30f);
                     soundOut = new DirectSoundOut();
                     soundOut.Init(waveChannel);
                     waveChannel.Volume = volumeDown / 100;
@@ -435,7 +435,7 @@ namespace EnhancedDrivingExperience
                         {
                             waveReader = new WaveFileReader(@".\Scripts\EDE\engine.wav");
                             waveChannel = new WaveChannel32(waveReader) { PadWithZeroes = false };
-                            volumeDown = config.GetValue<float>("Settings", "Global Volume Down", (float)30.0);
+                            volumeDown = config.GetValue<float>("Settings", "Global Volume Down", 30f);
                             soundOut = new DirectSoundOut();
                             soundOut.Init(waveChannel);
                             waveChannel.Volume = volumeDown / 100;
@@ -518,7 +518,7 @@ namespace EnhancedDrivingExperience
                     {
                         waveReader = new WaveFileReader(@".\Scripts\EDE\seatbeltBuk.wav");
                         waveChannel = new WaveChannel32(waveReader) { PadWithZeroes = false };
-                        volumeDown = config.GetValue<float>("Settings", "Global Volume Down", (float)30.0);
+                        volumeDown = config.GetValue<float>("Settings", "Global Volume Down", 30f);
                         soundOut = new DirectSoundOut();
                         soundOut.Init(waveChannel);
                         waveChannel.Volume = volumeDown / 100;
@@ -558,7 +558,7 @@ namespace EnhancedDrivingExperience
                     {
                         waveReader = new WaveFileReader(@".\Scripts\EDE\seatbeltBuk.wav");
                         waveChannel = new WaveChannel32(waveReader) { PadWithZeroes = false };
-                        volumeDown = config.GetValue<float>("Settings", "Global Volume Down", (float)30.0);
+                        volumeDown = config.GetValue<float>("Settings", "Global Volume Down", 30f);
                         soundOut = new DirectSoundOut();
                         soundOut.Init(waveChannel);
                         waveChannel.Volume = volumeDown / 100;
@@ -600,7 +600,7 @@ namespace EnhancedDrivingExperience
                     {
                         waveReader = new WaveFileReader(@".\Scripts\EDE\seatbeltBuk.wav");
                         waveChannel = new WaveChannel32(waveReader) { PadWithZeroes = false };
-                        volumeDown = config.GetValue<float>("Settings", "Global Volume Down", (float)30.0);
+                        volumeDown = config.GetValue<float>("Settings", "Global Volume Down", 30f);
                         soundOut = new DirectSoundOut();
                         soundOut.Init(waveChannel);
                         waveChannel.Volume = volumeDown / 100;
@@ -671,13 +671,13 @@ namespace EnhancedDrivingExperience
                 Function.Call(Hash.SET_PED_CAN_BE_DRAGGED_OUT, Game.Player.Character, true);
                 if (config.GetValue<bool>("SETTINGS", "ICON_DRAW", true) && !Function.Call<bool>(Hash.IS_PED_ON_ANY_BIKE, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PED_IN_ANY_BOAT, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PED_IN_ANY_HELI, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PED_IN_ANY_PLANE, Game.Player.Character) && !Function.Call<bool>(Hash.IS_THIS_MODEL_A_QUADBIKE, VehHash) && !Function.Call<bool>(Hash.IS_THIS_MODEL_A_BICYCLE, VehHash) && !Game.IsScreenFadedOut)
                 {
-                    float x = config.GetValue<float>("Settings", "x", (float)190.0);
+                    float x = config.GetValue<float>("Settings", "x", 190f);
                     int xd = (int)x;
-                    float y = config.GetValue<float>("Settings", "y", (float)640.0);
+                    float y = config.GetValue<float>("Settings", "y", 640f);
                     int yd = (int)y;
-                    float w = config.GetValue<float>("Settings", "Width", (float)50);
+                    float w = config.GetValue<float>("Settings", "Width", 50f);
                     int wd = (int)w;
-                    float h = config.GetValue<float>("Settings", "Height", (float)50);
+                    float h = config.GetValue<float>("Settings", "Height", 50f);
                     int hd = (int)h;
                     GTA.UI.DrawTexture(".\\Scripts\\EDE\\chime.png", 0, 1, 1500, new Point(xd, yd), new Size(wd, hd));
                 }
@@ -717,7 +717,7 @@ namespace EnhancedDrivingExperience
                             int hours = Function.Call<int>(Hash.GET_CLOCK_HOURS);
                             int min = Function.Call<int>(Hash.GET_CLOCK_MINUTES);
                             int sec = Function.Call<int>(Hash.GET_CLOCK_SECONDS);
-                            float sleep = config.GetValue<float>("Settings", "hours_to_sleep", (float)4);
+                            float sleep = config.GetValue<float>("Settings", "hours_to_sleep", 4f);
                             int y = (int)sleep;
                             Function.Call(Hash.ADVANCE_CLOCK_TIME_TO, hours + y, min, sec);
                             Function.Call(Hash.SET_ENTITY_HEALTH, Game.Player.Character, 200);
@@ -770,7 +770,7 @@ namespace EnhancedDrivingExperience
                         {
                             waveReader = new WaveFileReader(@".\Scripts\EDE\handbrake.wav");
                             waveChannel = new WaveChannel32(waveReader) { PadWithZeroes = false };
-                            volumeDown = config.GetValue<float>("Settings", "Global Volume Down", (float)30.0);
+                            volumeDown = config.GetValue<float>("Settings", "Global Volume Down", 30f);
                             soundOut = new DirectSoundOut();
                             soundOut.Init(waveChannel);
                             waveChannel.Volume = volumeDown / 100;
@@ -805,7 +805,7 @@ namespace EnhancedDrivingExperience
                     {
                         waveReader = new WaveFileReader(@".\Scripts\EDE\handbrake.wav");
                         waveChannel = new WaveChannel32(waveReader) { PadWithZeroes = false };
-                        volumeDown = config.GetValue<float>("Settings", "Global Volume Down", (float)30.0);
+                        volumeDown = config.GetValue<float>("Settings", "Global Volume Down", 30f);
                         soundOut = new DirectSoundOut();
                         soundOut.Init(waveChannel);
                         waveChannel.Volume = volumeDown / 100;
@@ -822,7 +822,7 @@ namespace EnhancedDrivingExperience
                     {
                         waveReader = new WaveFileReader(@".\Scripts\EDE\bikeGear.wav");
                         waveChannel = new WaveChannel32(waveReader) { PadWithZeroes = false };
-                        volumeDown = config.GetValue<float>("Settings", "Global Volume Down", (float)30.0);
+                        volumeDown = config.GetValue<float>("Settings", "Global Volume Down", 30f);
                         soundOut = new DirectSoundOut();
                         soundOut.Init(waveChannel);
                         waveChannel.Volume = volumeDown / 100;
@@ -956,7 +956,7 @@ namespace EnhancedDrivingExperience
                 {
                     waveReader = new WaveFileReader(@".\Scripts\EDE\indicator.wav");
                     waveChannel = new WaveChannel32(waveReader) { PadWithZeroes = false };
-                    volumeDown = config.GetValue<float>("Settings", "Global Volume Down", (float)30.0);
+                    volumeDown = config.GetValue<float>("Settings", "Global Volume Down", 30f);
                     soundOut = new DirectSoundOut();
                     soundOut.Init(waveChannel);
                     waveChannel.Volume = volumeDown / 100;
@@ -1229,7 +1229,7 @@ namespace EnhancedDrivingExperience
             //Indicator ticking
             if (config.GetValue<bool>("SETTINGS", "VehicleLightsControl", true) && config.GetValue<bool>("SETTINGS", "indicator_sounds", true))
             {
-                float tickRate = config.GetValue<float>("Settings", "Indicator_Ticking_Rate", (float)59);
+                float tickRate = config.GetValue<float>("Settings", "Indicator_Ticking_Rate", 59f);
                 if (indicatorSignal && Function.Call<bool>(Hash.IS_PED_SITTING_IN_VEHICLE, Game.Player.Character, Game.Player.Character.CurrentVehicle) && !Function.Call<bool>(Hash.IS_PED_ON_ANY_BIKE, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PED_IN_ANY_BOAT, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PED_IN_ANY_HELI, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PED_IN_ANY_PLANE, Game.Player.Character) && Game.Player.Character.CurrentVehicle != null)
                 {
                     indicatorTicks++;
@@ -1242,7 +1242,7 @@ namespace EnhancedDrivingExperience
                             {
                                 waveReader = new WaveFileReader(@".\Scripts\EDE\indicator.wav");
                                 waveChannel = new WaveChannel32(waveReader) { PadWithZeroes = false };
-                                volumeDown = config.GetValue<float>("Settings", "Global Volume Down", (float)30.0);
+                                volumeDown = config.GetValue<float>("Settings", "Global Volume Down", 30f);
                                 soundOut = new DirectSoundOut();
                                 soundOut.Init(waveChannel);
                                 waveChannel.Volume = volumeDown / 100;
@@ -1258,7 +1258,7 @@ namespace EnhancedDrivingExperience
             //Seatbelt reminder chime
             if (config.GetValue<bool>("settings", "SeatbeltControl", true) && config.GetValue<bool>("settings", "seatbelt_sounds", false) && !Function.Call<bool>(Hash.IS_PED_ON_ANY_BIKE, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PED_IN_ANY_BOAT, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PED_IN_ANY_HELI, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PED_IN_ANY_PLANE, Game.Player.Character) && !Function.Call<bool>(Hash.IS_THIS_MODEL_A_QUADBIKE, VehHash) && !Function.Call<bool>(Hash.IS_THIS_MODEL_A_BICYCLE, VehHash) && !seatbelt && Game.Player.Character.IsSittingInVehicle() && Game.Player.Character.CurrentVehicle != null)
             {
-                float chimeRate = config.GetValue<float>("settings", "seatbelt_sound_play_rate", (float)150);
+                float chimeRate = config.GetValue<float>("settings", "seatbelt_sound_play_rate", 150f);
                 chimeTicks++;
                 if (chimeTicks == chimeRate)
                 {
@@ -1269,7 +1269,7 @@ namespace EnhancedDrivingExperience
                         {
                             waveReader = new WaveFileReader(@".\Scripts\EDE\chime.wav");
                             waveChannel = new WaveChannel32(waveReader) { PadWithZeroes = false };
-                            volumeDown = config.GetValue<float>("settings", "global volume down", (float)30.0);
+                            volumeDown = config.GetValue<float>("settings", "global volume down", 30f);
                             soundOut = new DirectSoundOut();
                             soundOut.Init(waveChannel);
                             waveChannel.Volume = volumeDown / 100;
