@@ -671,15 +671,11 @@ namespace EnhancedDrivingExperience
                 Function.Call(Hash.SET_PED_CAN_BE_DRAGGED_OUT, Game.Player.Character, true);
                 if (config.GetValue<bool>("SETTINGS", "ICON_DRAW", true) && !Function.Call<bool>(Hash.IS_PED_ON_ANY_BIKE, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PED_IN_ANY_BOAT, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PED_IN_ANY_HELI, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PED_IN_ANY_PLANE, Game.Player.Character) && !Function.Call<bool>(Hash.IS_THIS_MODEL_A_QUADBIKE, VehHash) && !Function.Call<bool>(Hash.IS_THIS_MODEL_A_BICYCLE, VehHash) && !Game.IsScreenFadedOut)
                 {
-                    float x = config.GetValue<float>("Settings", "x", 190f);
-                    int xd = (int)x;
-                    float y = config.GetValue<float>("Settings", "y", 640f);
-                    int yd = (int)y;
-                    float w = config.GetValue<float>("Settings", "Width", 50f);
-                    int wd = (int)w;
-                    float h = config.GetValue<float>("Settings", "Height", 50f);
-                    int hd = (int)h;
-                    GTA.UI.DrawTexture(".\\Scripts\\EDE\\chime.png", 0, 1, 1500, new Point(xd, yd), new Size(wd, hd));
+                    int x = (int)config.GetValue<float>("Settings", "x", 190f);
+                    int y = (int)config.GetValue<float>("Settings", "y", 640f);
+                    int w = (int)config.GetValue<float>("Settings", "Width", 50f);
+                    int h = (int)config.GetValue<float>("Settings", "Height", 50f);
+                    GTA.UI.DrawTexture(".\\Scripts\\EDE\\chime.png", 0, 1, 1500, new Point(x, y), new Size(w, h));
                 }
             }
 
@@ -717,9 +713,8 @@ namespace EnhancedDrivingExperience
                             int hours = Function.Call<int>(Hash.GET_CLOCK_HOURS);
                             int min = Function.Call<int>(Hash.GET_CLOCK_MINUTES);
                             int sec = Function.Call<int>(Hash.GET_CLOCK_SECONDS);
-                            float sleep = config.GetValue<float>("Settings", "hours_to_sleep", 4f);
-                            int y = (int)sleep;
-                            Function.Call(Hash.ADVANCE_CLOCK_TIME_TO, hours + y, min, sec);
+                            int hoursToSleep = (int)config.GetValue<float>("Settings", "hours_to_sleep", 4f);
+                            Function.Call(Hash.ADVANCE_CLOCK_TIME_TO, hours + hoursToSleep, min, sec);
                             Function.Call(Hash.SET_ENTITY_HEALTH, Game.Player.Character, 200);
                             Function.Call(Hash.SET_RANDOM_WEATHER_TYPE);
 
