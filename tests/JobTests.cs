@@ -8,7 +8,7 @@ using Keys = System.Windows.Forms.Keys;
 
 namespace EnhancedDrivingExperience.Tests
 {
-    // One short test a job of ../shared/JOBS.md.
+    // One short test for each job that the mod offers.
     public class JobTests : HostTest
     {
         [Fact]
