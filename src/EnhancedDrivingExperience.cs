@@ -130,8 +130,8 @@ namespace EnhancedDrivingExperience
                 soundOut = new DirectSoundOut();
                 soundOut.Init(waveChannel);
                 waveChannel.Volume = volumeDown / 50;
+                soundOut.PlaybackStopped += ReleaseWhenStopped(waveChannel);
                 soundOut.Play();
-                soundOut.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
             }
             else { UI.ShowSubtitle("seatbelt.wav is not found!"); }
             Wait(650);
@@ -148,8 +148,8 @@ namespace EnhancedDrivingExperience
                 soundOut = new DirectSoundOut();
                 soundOut.Init(waveChannel);
                 waveChannel.Volume = volumeDown / 70;
+                soundOut.PlaybackStopped += ReleaseWhenStopped(waveChannel);
                 soundOut.Play();
-                soundOut.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
             }
             else { UI.ShowSubtitle("seatbeltBuk.wav is not found!"); }
 
@@ -172,9 +172,8 @@ namespace EnhancedDrivingExperience
                 soundOut = new DirectSoundOut();
                 soundOut.Init(waveChannel);
                 waveChannel.Volume = volumeDown / 70;
+                soundOut.PlaybackStopped += ReleaseWhenStopped(waveChannel);
                 soundOut.Play();
-
-                soundOut.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
             }
             else { UI.ShowSubtitle("seatbeltBuk.wav is not found!"); }
             Wait(700);
@@ -190,9 +189,8 @@ namespace EnhancedDrivingExperience
                 soundOut = new DirectSoundOut();
                 soundOut.Init(waveChannel);
                 waveChannel.Volume = volumeDown / 50;
+                soundOut.PlaybackStopped += ReleaseWhenStopped(waveChannel);
                 soundOut.Play();
-
-                soundOut.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
             }
             else { UI.ShowSubtitle("seatbelt.wav is not found!"); }
 
@@ -212,10 +210,16 @@ namespace EnhancedDrivingExperience
                 soundOut = new DirectSoundOut();
                 soundOut.Init(waveChannel);
                 waveChannel.Volume = volumeDown / 100;
+                soundOut.PlaybackStopped += ReleaseWhenStopped(waveChannel);
                 soundOut.Play();
-                soundOut.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
             }
             else { UI.ShowSubtitle("window.wav is not found!"); }
+        }
+
+        // When playback ends, the output device, the channel and the file that its reader holds are let go
+        EventHandler<StoppedEventArgs> ReleaseWhenStopped(WaveChannel32 channel)
+        {
+            return (output, stopped) => { ((DirectSoundOut)output).Dispose(); channel.Dispose(); };
         }
 
         void SleepSpeech()
@@ -273,8 +277,8 @@ namespace EnhancedDrivingExperience
                     soundOut = new DirectSoundOut();
                     soundOut.Init(waveChannel);
                     waveChannel.Volume = volumeDown / 100;
+                    soundOut.PlaybackStopped += ReleaseWhenStopped(waveChannel);
                     soundOut.Play();
-                    soundOut.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
                 }
                 else { UI.ShowSubtitle("gear.wav is not found!"); }
                 Wait(100);
@@ -298,8 +302,8 @@ namespace EnhancedDrivingExperience
                     soundOut = new DirectSoundOut();
                     soundOut.Init(waveChannel);
                     waveChannel.Volume = volumeDown / 100;
+                    soundOut.PlaybackStopped += ReleaseWhenStopped(waveChannel);
                     soundOut.Play();
-                    soundOut.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
                 }
                 else { UI.ShowSubtitle("gear.wav is not found!"); }
                 Wait(100);
@@ -320,8 +324,8 @@ namespace EnhancedDrivingExperience
                     soundOut = new DirectSoundOut();
                     soundOut.Init(waveChannel);
                     waveChannel.Volume = volumeDown / 100;
+                    soundOut.PlaybackStopped += ReleaseWhenStopped(waveChannel);
                     soundOut.Play();
-                    soundOut.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
                 }
                 else { UI.ShowSubtitle("bikeGear.wav is not found!"); }
                 prevGear = Game.Player.Character.CurrentVehicle.CurrentGear;
@@ -340,8 +344,8 @@ namespace EnhancedDrivingExperience
                     soundOut = new DirectSoundOut();
                     soundOut.Init(waveChannel);
                     waveChannel.Volume = volumeDown / 100;
+                    soundOut.PlaybackStopped += ReleaseWhenStopped(waveChannel);
                     soundOut.Play();
-                    soundOut.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
                 }
                 else { UI.ShowSubtitle("bikeGear.wav is not found!"); }
                 prevGear = Game.Player.Character.CurrentVehicle.CurrentGear;
@@ -439,8 +443,8 @@ namespace EnhancedDrivingExperience
                             soundOut = new DirectSoundOut();
                             soundOut.Init(waveChannel);
                             waveChannel.Volume = volumeDown / 100;
+                            soundOut.PlaybackStopped += ReleaseWhenStopped(waveChannel);
                             soundOut.Play();
-                            soundOut.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
                         }
                         else { UI.ShowSubtitle("engine.wav is not found!"); }
 
@@ -450,7 +454,7 @@ namespace EnhancedDrivingExperience
                 //Roll windows down
                 if (config.GetValue<bool>("SETTINGS", "WindowsControl", true))
                 {
-                    if (Game.IsControlJustPressed(0, GTA.Control.CellphoneDown) && !handIdle && Game.Player.Character.IsSittingInVehicle() && !Function.Call<bool>(Hash.IS_VEHICLE_WINDOW_INTACT, 0) && !Function.Call<bool>(Hash.IS_PED_IN_ANY_BOAT, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PED_IN_ANY_HELI, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PED_IN_ANY_PLANE, Game.Player.Character) && !Function.Call<bool>(Hash.IS_THIS_MODEL_A_QUADBIKE, VehHash) && !Function.Call<bool>(Hash.IS_THIS_MODEL_A_BICYCLE, VehHash) && !Function.Call<bool>(Hash.IS_PED_ON_ANY_BIKE, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PED_IN_ANY_SUB, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PED_RUNNING_MOBILE_PHONE_TASK, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PLAYER_FREE_AIMING, Game.Player) && !Function.Call<bool>(Hash.IS_PED_DOING_DRIVEBY, Game.Player.Character) && Game.Player.Character.CurrentVehicle != null)
+                    if (Game.IsControlJustPressed(0, GTA.Control.CellphoneDown) && !handIdle && Game.Player.Character.IsSittingInVehicle() && Function.Call<bool>(Hash.IS_VEHICLE_WINDOW_INTACT, Game.Player.Character.CurrentVehicle, 0) && !Function.Call<bool>(Hash.IS_PED_IN_ANY_BOAT, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PED_IN_ANY_HELI, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PED_IN_ANY_PLANE, Game.Player.Character) && !Function.Call<bool>(Hash.IS_THIS_MODEL_A_QUADBIKE, VehHash) && !Function.Call<bool>(Hash.IS_THIS_MODEL_A_BICYCLE, VehHash) && !Function.Call<bool>(Hash.IS_PED_ON_ANY_BIKE, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PED_IN_ANY_SUB, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PED_RUNNING_MOBILE_PHONE_TASK, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PLAYER_FREE_AIMING, Game.Player) && !Function.Call<bool>(Hash.IS_PED_DOING_DRIVEBY, Game.Player.Character) && Game.Player.Character.CurrentVehicle != null)
                     {
                         Function.Call(Hash.REQUEST_ANIM_DICT, "amb@code_human_in_car_mp_actions@arse_pick@bodhi@rds@base");
                         while (!Function.Call<bool>(Hash.HAS_ANIM_DICT_LOADED, "amb@code_human_in_car_mp_actions@arse_pick@bodhi@rds@base")) Wait(10);
@@ -464,7 +468,7 @@ namespace EnhancedDrivingExperience
                     }
 
                     //Roll windows up
-                    if (Game.IsControlJustPressed(0, GTA.Control.CellphoneUp) && !handIdle && Game.Player.Character.IsSittingInVehicle() && !Function.Call<bool>(Hash.IS_VEHICLE_WINDOW_INTACT, 0) && !Function.Call<bool>(Hash.IS_PED_IN_ANY_BOAT, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PED_IN_ANY_HELI, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PED_IN_ANY_PLANE, Game.Player.Character) && !Function.Call<bool>(Hash.IS_THIS_MODEL_A_QUADBIKE, VehHash) && !Function.Call<bool>(Hash.IS_THIS_MODEL_A_BICYCLE, VehHash) && !Function.Call<bool>(Hash.IS_PED_ON_ANY_BIKE, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PED_IN_ANY_SUB, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PED_RUNNING_MOBILE_PHONE_TASK, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PLAYER_FREE_AIMING, Game.Player) && !Function.Call<bool>(Hash.IS_PED_DOING_DRIVEBY, Game.Player.Character) && Game.Player.Character.CurrentVehicle != null)
+                    if (Game.IsControlJustPressed(0, GTA.Control.CellphoneUp) && !handIdle && Game.Player.Character.IsSittingInVehicle() && !Function.Call<bool>(Hash.IS_VEHICLE_WINDOW_INTACT, Game.Player.Character.CurrentVehicle, 0) && !Function.Call<bool>(Hash.IS_PED_IN_ANY_BOAT, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PED_IN_ANY_HELI, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PED_IN_ANY_PLANE, Game.Player.Character) && !Function.Call<bool>(Hash.IS_THIS_MODEL_A_QUADBIKE, VehHash) && !Function.Call<bool>(Hash.IS_THIS_MODEL_A_BICYCLE, VehHash) && !Function.Call<bool>(Hash.IS_PED_ON_ANY_BIKE, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PED_IN_ANY_SUB, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PED_RUNNING_MOBILE_PHONE_TASK, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PLAYER_FREE_AIMING, Game.Player) && !Function.Call<bool>(Hash.IS_PED_DOING_DRIVEBY, Game.Player.Character) && Game.Player.Character.CurrentVehicle != null)
                     {
                         Function.Call(Hash.REQUEST_ANIM_DICT, "amb@code_human_in_car_mp_actions@arse_pick@bodhi@rds@base");
                         while (!Function.Call<bool>(Hash.HAS_ANIM_DICT_LOADED, "amb@code_human_in_car_mp_actions@arse_pick@bodhi@rds@base")) Wait(10);
@@ -494,7 +498,7 @@ namespace EnhancedDrivingExperience
             }
 
             //Vehicle lights
-            if (config.GetValue<bool>("SETTINGS", "VehicleLightsControl", true) && Game.IsControlPressed(0, GTA.Control.Context) && !Function.Call<bool>(Hash.IS_PED_RUNNING_MOBILE_PHONE_TASK) && Game.Player.Character.IsSittingInVehicle() && Game.Player.Character.CurrentVehicle != null)
+            if (config.GetValue<bool>("SETTINGS", "VehicleLightsControl", true) && Game.IsControlPressed(0, GTA.Control.Context) && !Function.Call<bool>(Hash.IS_PED_RUNNING_MOBILE_PHONE_TASK, Game.Player.Character) && Game.Player.Character.IsSittingInVehicle() && Game.Player.Character.CurrentVehicle != null)
             {
                 if (config.GetValue<bool>("Settings", "HINT_TOGGLE", true))
                 {
@@ -522,8 +526,8 @@ namespace EnhancedDrivingExperience
                         soundOut = new DirectSoundOut();
                         soundOut.Init(waveChannel);
                         waveChannel.Volume = volumeDown / 100;
+                        soundOut.PlaybackStopped += ReleaseWhenStopped(waveChannel);
                         soundOut.Play();
-                        soundOut.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
                     }
                     else { UI.ShowSubtitle("seatbeltBUK.wav is not found!"); }
 
@@ -562,8 +566,8 @@ namespace EnhancedDrivingExperience
                         soundOut = new DirectSoundOut();
                         soundOut.Init(waveChannel);
                         waveChannel.Volume = volumeDown / 100;
+                        soundOut.PlaybackStopped += ReleaseWhenStopped(waveChannel);
                         soundOut.Play();
-                        soundOut.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
                     }
                     else { UI.ShowSubtitle("seatbeltBUK.wav is not found!"); }
 
@@ -604,8 +608,8 @@ namespace EnhancedDrivingExperience
                         soundOut = new DirectSoundOut();
                         soundOut.Init(waveChannel);
                         waveChannel.Volume = volumeDown / 100;
+                        soundOut.PlaybackStopped += ReleaseWhenStopped(waveChannel);
                         soundOut.Play();
-                        soundOut.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
                     }
                     else { UI.ShowSubtitle("seatbeltBUK.wav is not found!"); }
 
@@ -681,7 +685,7 @@ namespace EnhancedDrivingExperience
 
 
             //SLEEP
-            if (config.GetValue<bool>("Settings", "SLEEP_MODE", true) && Game.IsControlPressed(0, GTA.Control.CellphoneDown) && !Function.Call<bool>(Hash.IS_PED_RUNNING_MOBILE_PHONE_TASK) && Game.Player.Character.IsSittingInVehicle() && !Function.Call<bool>(Hash.IS_PED_IN_ANY_BOAT, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PED_IN_ANY_HELI, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PED_IN_ANY_PLANE, Game.Player.Character) && !Function.Call<bool>(Hash.IS_THIS_MODEL_A_QUADBIKE, VehHash) && !Function.Call<bool>(Hash.IS_THIS_MODEL_A_BICYCLE, VehHash) && !Function.Call<bool>(Hash.IS_PED_ON_ANY_BIKE, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PED_IN_ANY_SUB, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PLAYER_FREE_AIMING, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PLAYER_FREE_AIMING, Game.Player) && Game.Player.Character.CurrentVehicle.IsStopped && Game.Player.Character.IsAlive && !Function.Call<bool>(Hash.IS_CUTSCENE_PLAYING) && Game.Player.Character.CurrentVehicle != null && Game.Player.Character != null)
+            if (config.GetValue<bool>("Settings", "SLEEP_MODE", true) && Game.IsControlPressed(0, GTA.Control.CellphoneDown) && !Function.Call<bool>(Hash.IS_PED_RUNNING_MOBILE_PHONE_TASK, Game.Player.Character) && Game.Player.Character.IsSittingInVehicle() && !Function.Call<bool>(Hash.IS_PED_IN_ANY_BOAT, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PED_IN_ANY_HELI, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PED_IN_ANY_PLANE, Game.Player.Character) && !Function.Call<bool>(Hash.IS_THIS_MODEL_A_QUADBIKE, VehHash) && !Function.Call<bool>(Hash.IS_THIS_MODEL_A_BICYCLE, VehHash) && !Function.Call<bool>(Hash.IS_PED_ON_ANY_BIKE, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PED_IN_ANY_SUB, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PLAYER_FREE_AIMING, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PLAYER_FREE_AIMING, Game.Player) && Game.Player.Character.CurrentVehicle.IsStopped && Game.Player.Character.IsAlive && !Function.Call<bool>(Hash.IS_CUTSCENE_PLAYING) && Game.Player.Character.CurrentVehicle != null && Game.Player.Character != null)
             {
                 if (config.GetValue<bool>("Settings", "HINT_TOGGLE", true))
                 {
@@ -699,13 +703,13 @@ namespace EnhancedDrivingExperience
                         handIdle = false;
                         handOnGearbox = false;
                         Wait(300);
-                        Function.Call(Hash.SET_PED_HELMET, false);
+                        Function.Call(Hash.SET_PED_HELMET, Game.Player.Character, false);
                         Function.Call(Hash.REQUEST_ANIM_DICT, "switch@michael@sleep_in_car");
                         while (!Function.Call<bool>(Hash.HAS_ANIM_DICT_LOADED, "switch@michael@sleep_in_car")) Wait(10);
                         Game.Player.Character.Task.ClearAll();
                         Function.Call(Hash.TASK_PLAY_ANIM, Game.Player.Character, "switch@michael@sleep_in_car", "base_premier_michael", 1f, -1f, -1, 50, 0, 0, 0, 0);
                         Wait(4000);
-                        Function.Call(Hash.TASK_WARP_PED_INTO_VEHICLE, Game.Player.Character, Game.Player.Character, 1024, 1);
+                        Function.Call(Hash.START_PLAYER_SWITCH, Game.Player.Character, Game.Player.Character, 1024, 1);
                         Wait(1000);
                         //controling time
                         if (Function.Call<bool>(Hash.IS_PLAYER_SWITCH_IN_PROGRESS))
@@ -726,7 +730,7 @@ namespace EnhancedDrivingExperience
                         }
                         Wait(5000);
                         Function.Call(Hash.STOP_ENTITY_ANIM, Game.Player.Character, "base_premier_michael", "switch@michael@sleep_in_car", 1);
-                        Function.Call(Hash.SET_TIME_SCALE, "FRANKLIN_BIG_01");
+                        Function.Call(Hash.SET_TIMECYCLE_MODIFIER, "FRANKLIN_BIG_01");
                         Wait(5000);
                         SleepSpeech();
                         sleeping = false;
@@ -769,8 +773,8 @@ namespace EnhancedDrivingExperience
                             soundOut = new DirectSoundOut();
                             soundOut.Init(waveChannel);
                             waveChannel.Volume = volumeDown / 100;
+                            soundOut.PlaybackStopped += ReleaseWhenStopped(waveChannel);
                             soundOut.Play();
-                            soundOut.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
                         }
                         else { UI.ShowSubtitle("handbrake.wav is not found!"); }
                         if (handbrake)
@@ -804,8 +808,8 @@ namespace EnhancedDrivingExperience
                         soundOut = new DirectSoundOut();
                         soundOut.Init(waveChannel);
                         waveChannel.Volume = volumeDown / 100;
+                        soundOut.PlaybackStopped += ReleaseWhenStopped(waveChannel);
                         soundOut.Play();
-                        soundOut.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
                     }
                     else { UI.ShowSubtitle("handbrake.wav is not found!"); }
                     handOnHandbrake = true;
@@ -821,8 +825,8 @@ namespace EnhancedDrivingExperience
                         soundOut = new DirectSoundOut();
                         soundOut.Init(waveChannel);
                         waveChannel.Volume = volumeDown / 100;
+                        soundOut.PlaybackStopped += ReleaseWhenStopped(waveChannel);
                         soundOut.Play();
-                        soundOut.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
                     }
                     else { UI.ShowSubtitle("bikeGear.wav is not found!"); }
                     handbrake = false;
@@ -863,7 +867,7 @@ namespace EnhancedDrivingExperience
             }
 
 
-            if (config.GetValue<bool>("SETTINGS", "RelaxedDrivingStyle", true) && Game.IsControlPressed(0, GTA.Control.CellphoneRight) && !Function.Call<bool>(Hash.IS_PED_RUNNING_MOBILE_PHONE_TASK) && !Function.Call<bool>(Hash.IS_PED_ON_ANY_BIKE, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PED_IN_ANY_BOAT, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PED_IN_ANY_HELI, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PED_IN_ANY_PLANE, Game.Player.Character) && Function.Call<bool>(Hash.IS_PED_SITTING_IN_VEHICLE, Game.Player.Character, Game.Player.Character.CurrentVehicle) && !Function.Call<bool>(Hash.IS_THIS_MODEL_A_QUADBIKE, VehHash) && !Function.Call<bool>(Hash.IS_THIS_MODEL_A_BICYCLE, VehHash) && !Function.Call<bool>(Hash.IS_PED_IN_ANY_SUB, Game.Player.Character) && Game.Player.Character.CurrentVehicle != null)
+            if (config.GetValue<bool>("SETTINGS", "RelaxedDrivingStyle", true) && Game.IsControlPressed(0, GTA.Control.CellphoneRight) && !Function.Call<bool>(Hash.IS_PED_RUNNING_MOBILE_PHONE_TASK, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PED_ON_ANY_BIKE, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PED_IN_ANY_BOAT, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PED_IN_ANY_HELI, Game.Player.Character) && !Function.Call<bool>(Hash.IS_PED_IN_ANY_PLANE, Game.Player.Character) && Function.Call<bool>(Hash.IS_PED_SITTING_IN_VEHICLE, Game.Player.Character, Game.Player.Character.CurrentVehicle) && !Function.Call<bool>(Hash.IS_THIS_MODEL_A_QUADBIKE, VehHash) && !Function.Call<bool>(Hash.IS_THIS_MODEL_A_BICYCLE, VehHash) && !Function.Call<bool>(Hash.IS_PED_IN_ANY_SUB, Game.Player.Character) && Game.Player.Character.CurrentVehicle != null)
             {
                 Game.DisableControlThisFrame(0, GTA.Control.CellphoneRight);
                 Game.DisableControlThisFrame(0, GTA.Control.CellphoneLeft);
@@ -955,8 +959,8 @@ namespace EnhancedDrivingExperience
                     soundOut = new DirectSoundOut();
                     soundOut.Init(waveChannel);
                     waveChannel.Volume = volumeDown / 100;
+                    soundOut.PlaybackStopped += ReleaseWhenStopped(waveChannel);
                     soundOut.Play();
-                    soundOut.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
                 }
                 else { UI.ShowSubtitle("indicator.wav is not found!"); }
             }
@@ -1241,8 +1245,8 @@ namespace EnhancedDrivingExperience
                                 soundOut = new DirectSoundOut();
                                 soundOut.Init(waveChannel);
                                 waveChannel.Volume = volumeDown / 100;
+                                soundOut.PlaybackStopped += ReleaseWhenStopped(waveChannel);
                                 soundOut.Play();
-                                soundOut.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
                             }
                         }
                         else { UI.ShowSubtitle("indicator.wav is not found!"); }
@@ -1268,8 +1272,8 @@ namespace EnhancedDrivingExperience
                             soundOut = new DirectSoundOut();
                             soundOut.Init(waveChannel);
                             waveChannel.Volume = volumeDown / 100;
+                            soundOut.PlaybackStopped += ReleaseWhenStopped(waveChannel);
                             soundOut.Play();
-                            soundOut.PlaybackStopped += (output, stopped) => ((DirectSoundOut)output).Dispose();
                         }
                     }
                     else { UI.ShowSubtitle("chime.wav is not found!"); }

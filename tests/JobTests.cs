@@ -101,6 +101,7 @@ namespace EnhancedDrivingExperience.Tests
             Assert.DoesNotContain("ROLL_DOWN_WINDOW 2, 1", record);
             Assert.DoesNotContain("UI.ShowSubtitle \"window.wav is not found!\"", record);
             Assert.Contains("ROLL_UP_WINDOW 2, 0", Press(Control.VehiclePushbikeFrontBrake, Control.CellphoneUp));
+            Assert.DoesNotContain("ROLL_UP_WINDOW 2, 0", Press(Control.VehiclePushbikeFrontBrake, Control.CellphoneUp));
         }
 
         [Fact]
@@ -142,6 +143,7 @@ namespace EnhancedDrivingExperience.Tests
             List<string> record = Press(Control.Context, Control.CellphoneLeft);
             Assert.Contains("SET_VEHICLE_INDICATOR_LIGHTS 2, 1, true", record);
             Assert.DoesNotContain("UI.ShowSubtitle \"seatbeltBUK.wav is not found!\"", record);
+            Assert.DoesNotContain("IS_PED_RUNNING_MOBILE_PHONE_TASK", record);
             Assert.Contains("SET_VEHICLE_INDICATOR_LIGHTS 2, 1, false", Press(Control.Context, Control.CellphoneLeft));
             record = Press(Control.Context, Control.CellphoneRight);
             Assert.Contains("SET_VEHICLE_INDICATOR_LIGHTS 2, 0, true", record);
@@ -164,14 +166,15 @@ namespace EnhancedDrivingExperience.Tests
         public void SleepAdvancesTheClockDuringAPlayerSwitch()
         {
             Drive();
-            Host.Answer(Hash.IS_PLAYER_SWITCH_IN_PROGRESS, true);
             Host.Answer(Hash.GET_CLOCK_HOURS, 20);
             List<string> record = Press(Control.CellphoneDown, Control.CellphoneUp);
+            Assert.Contains("SET_PED_HELMET 1, false", record);
             Assert.True(Has(record, "TASK_PLAY_ANIM 1, \"switch@michael@sleep_in_car\", \"base_premier_michael\""));
             Assert.Contains("ADVANCE_CLOCK_TIME_TO 24, 0, 0", record);
             Assert.Contains("SET_ENTITY_HEALTH 1, 200", record);
             Assert.Contains("SET_RANDOM_WEATHER_TYPE", record);
             Assert.Contains("_SET_SAVE_MENU_ACTIVE true", record);
+            Assert.Contains("SET_TIMECYCLE_MODIFIER \"FRANKLIN_BIG_01\"", record);
             Assert.Contains("_PLAY_AMBIENT_SPEECH_WITH_VOICE 1, \"ACTIVITY_LEAVING\", \"MICHAEL_NORMAL\", \"SPEECH_PARAMS_FORCE\", 0", record);
         }
 
@@ -196,6 +199,7 @@ namespace EnhancedDrivingExperience.Tests
         public void RelaxedDrivingPutsTheArmOnTheWindowInGear()
         {
             Vehicle vehicle = Drive();
+            Press(Control.VehiclePushbikeFrontBrake, Control.CellphoneDown);
             vehicle.CurrentGear = 1;
             Assert.True(Has(Press(Control.CellphoneRight, Control.CellphoneUp), "TASK_PLAY_ANIM 1, \"anim@veh@lowrider@std@ds@arm@base\", \"steer_lean_left_low_lowdoor\""));
             Assert.True(Has(Frame(), "TASK_PLAY_ANIM 1, \"anim@veh@lowrider@std@ds@arm@base\", \"steer_lean_left_low_lowdoor\""));

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Threading;
 using GTA;
 using GTA.Native;
 using Xunit;
@@ -130,6 +131,25 @@ namespace EnhancedDrivingExperience.Tests
         }
 
         [Fact]
+        public void APlayedSoundLetsGoOfItsFileWhenPlaybackEnds()
+        {
+            Drive();
+            Press(Control.Context, Control.VehicleDuck);
+            for (int tries = 0; ; tries++)
+            {
+                try
+                {
+                    File.Open(Path.Combine("Scripts", "EDE", "seatbeltBuk.wav"), FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
+                    return;
+                }
+                catch (IOException) when (tries < 50)
+                {
+                    Thread.Sleep(100);
+                }
+            }
+        }
+
+        [Fact]
         public void ABikeGearChangeAndAManualNeutralPlayTheShiftAnimation()
         {
             Vehicle vehicle = Drive();
@@ -148,7 +168,7 @@ namespace EnhancedDrivingExperience.Tests
         public void RelaxedDrivingHandOnTheGearLeverAndTheLowArm()
         {
             Drive().CurrentGear = 1;
-            Frame();
+            Press(Control.VehiclePushbikeFrontBrake, Control.CellphoneDown);
             Assert.True(Has(Press(Control.CellphoneRight, Control.CellphoneDown), "TASK_PLAY_ANIM 1, \"veh@driveby@first_person@passenger_right_handed@throw\", \"outro_0\""));
             Assert.False(Has(Press(Control.CellphoneRight, Control.CellphoneDown), "TASK_PLAY_ANIM 1, \"veh@driveby@first_person@passenger_right_handed@throw\", \"outro_0\""));
             Press(Control.CellphoneRight, Control.CellphoneLeft);

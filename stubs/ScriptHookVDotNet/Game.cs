@@ -94,6 +94,7 @@ namespace GTA
     {
         bool isDriveable = true;
         internal bool Handbrake;
+        internal readonly HashSet<int> WindowsDown = new HashSet<int>();
 
         internal Vehicle(Model model)
         {

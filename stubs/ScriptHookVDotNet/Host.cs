@@ -17,6 +17,8 @@ namespace GTA
         internal static HashSet<Control> HeldBefore = new HashSet<Control>();
         internal static readonly HashSet<Keys> PressedKeys = new HashSet<Keys>();
         internal static readonly Dictionary<Hash, object> Answers = new Dictionary<Hash, object>();
+        // A player switch (START_PLAYER_SWITCH) is in progress until the end of the frame that starts it.
+        internal static bool Switching;
 
         public static List<string> Record { get; } = new List<string>();
 
@@ -27,6 +29,7 @@ namespace GTA
             HeldBefore = new HashSet<Control>();
             PressedKeys.Clear();
             Answers.Clear();
+            Switching = false;
             Record.Clear();
             Entity.LastHandle = 0;
             Game.Player = null;
@@ -63,6 +66,7 @@ namespace GTA
             script.RaiseTick();
             HeldBefore = Held;
             PressedKeys.Clear();
+            Switching = false;
         }
 
         internal static void Add(string call, params object[] arguments)

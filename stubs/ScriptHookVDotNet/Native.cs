@@ -56,6 +56,19 @@ namespace GTA.Native
                 case Hash.SET_VEHICLE_HANDBRAKE:
                     argument.Handbrake = (bool)values[1];
                     return null;
+                case Hash.ROLL_DOWN_WINDOW:
+                    argument.WindowsDown.Add((int)values[1]);
+                    return null;
+                case Hash.ROLL_UP_WINDOW:
+                    argument.WindowsDown.Remove((int)values[1]);
+                    return null;
+                case Hash.IS_VEHICLE_WINDOW_INTACT:
+                    return argument != null && !argument.WindowsDown.Contains((int)values[1]);
+                case Hash.START_PLAYER_SWITCH:
+                    Host.Switching = true;
+                    return null;
+                case Hash.IS_PLAYER_SWITCH_IN_PROGRESS:
+                    return Host.Switching;
                 case Hash.DECOR_SET_INT:
                     ((Entity)values[0]).Decors[(string)values[1]] = (int)values[2];
                     return null;
@@ -136,16 +149,16 @@ namespace GTA.Native
         SET_PED_CONFIG_FLAG,
         SET_PED_HELMET,
         SET_RANDOM_WEATHER_TYPE,
-        SET_TIME_SCALE,
+        SET_TIMECYCLE_MODIFIER,
         SET_VEHICLE_ENGINE_ON,
         SET_VEHICLE_HANDBRAKE,
         SET_VEHICLE_INDICATOR_LIGHTS,
         SHAKE_GAMEPLAY_CAM,
+        START_PLAYER_SWITCH,
         STOP_ANIM_TASK,
         STOP_ENTITY_ANIM,
         TASK_LEAVE_VEHICLE,
         TASK_PLAY_ANIM,
-        TASK_WARP_PED_INTO_VEHICLE,
         _ADD_TEXT_COMPONENT_STRING,
         _DISPLAY_HELP_TEXT_FROM_STRING_LABEL,
         _PLAY_AMBIENT_SPEECH_WITH_VOICE,
